@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class GrroTarget : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+        
+    }
+}

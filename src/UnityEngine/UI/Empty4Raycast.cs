@@ -1,0 +1,15 @@
+namespace UnityEngine.UI
+{
+    public class Empty4Raycast : MaskableGraphic
+    {
+        protected Empty4Raycast()
+        {
+            base.useLegacyMeshGeneration = false;
+        }
+
+        protected override void OnPopulateMesh(VertexHelper toFill)
+        {
+            toFill.Clear();
+        }
+    }
+}
