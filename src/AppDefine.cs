@@ -302,6 +302,7 @@ public class AppDefine
         GreenVideo = 9,
         Bd2d = 101,
         Bd3d = 102,
+        slam = 103,
     }
 
     public static uint LocalVideoId = 99999;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using TreeSDK;
 using System;
 using Aliyun.OSS;
 using Aliyun.OSS.Common;
@@ -310,6 +309,23 @@ public class ClientStart : MonoBehaviour
 
     public void ActionPt(ActionUsePt.EType useType)
     {
+        if (!AppDefine.HasLogin())
+        {
+            return;
+        }
+        ActionUsePt req = new ActionUsePt();
+        req.sessionid = GameManager.Instance.DataMgr.userData.ackData.ID;
+        req.useType = useType;
+        NetHttp.Instance.Send(req, (ActionBase action) => {
+            if (string.IsNullOrEmpty(req.ackData.error))
+            {
+                GameManager.Instance.DataMgr.userData.SetData(req.ackData.userData);
+            }
+            else
+            {
+                GameManager.Instance.UIMgr.tipInfo().showTip(req.ackData.error);
+            }
+        });
     }
 
     private void OnIosIap(string receipt)
@@ -384,7 +400,7 @@ public class ClientStart : MonoBehaviour
         });
     }   
 
-    public void TestOssClient(string filePath)
+    public void TestOssClient(string filePath, Action<string> onUploaded)
     {
 
         ActionOssSignUrl req = new ActionOssSignUrl();
@@ -402,6 +418,7 @@ public class ClientStart : MonoBehaviour
                         string url = req.ackData.signUrl;
                         var uriBuilder = new Uri(url);
                         client.PutObject(uriBuilder, fs);
+                        onUploaded(req.ackData.serverFileName);
                     }
                 }
                 catch (OssException ex)

@@ -307,7 +307,7 @@ public class MoveTouch : MonoBehaviour
         
         isDrag = true;
         // Image targets allow two-finger rotation only for the slam product type.
-        if (UIScan_Ctrl.instance.mScanType == UIScan_Ctrl.ScanType.ImageTarget && UIScan_Ctrl.instance.getProductType() != GameConfigInfo.ProductType.slam)
+        if (UIScan_Ctrl.instance.mScanType == UIScan_Ctrl.ScanType.ImageTarget && UIScan_Ctrl.instance.getProductType() != AppDefine.ELocalType.slam)
         {
             return;
         }
@@ -333,7 +333,7 @@ public class MoveTouch : MonoBehaviour
             {
                 return;
             }
-            if (UIScan_Ctrl.instance.getProductType() == GameConfigInfo.ProductType.slam)
+            if (UIScan_Ctrl.instance.getProductType() == AppDefine.ELocalType.slam)
             {
                 rotationTarget.Rotate(new Vector3(0, 0, deltaSwipe.y), Space.Self);
             }
@@ -344,7 +344,7 @@ public class MoveTouch : MonoBehaviour
         }
         else
         {
-            if (UIScan_Ctrl.instance.getProductType() == GameConfigInfo.ProductType.slam)
+            if (UIScan_Ctrl.instance.getProductType() == AppDefine.ELocalType.slam)
             {
                 rotationTarget.Rotate(new Vector3(0, 0, deltaSwipe.x), Space.Self);
             }

@@ -102,6 +102,9 @@ public class NetHttp : MonoBehaviour
         }
         else
         {
+            RespondBase respond = JsonMapper.ToObject<RespondBase>(httpPackage.wwwObj.text);
+            httpPackage.gameAction.unPackData = respond;
+            httpPackage.gameAction.respondSucess = respond.code == NETSUCCESS.ToString();
             httpPackage.gameAction.unPack(httpPackage.wwwObj.text);
             Debug.Log(string.Format("{0}:{1}",httpPackage.gameAction.ActionID, httpPackage.wwwObj.text));
             if (httpPackage.Callback != null)

@@ -86,7 +86,7 @@ public class RecHelp : MonoBehaviour
         btnVipTip.SetActive(!AppDefine.IsVip());
     }
 
-    public void show(bool flag, System.Action _ac, ScreenOrientation dir = ScreenOrientation.Portrait)
+    public void show(bool flag, System.Action _ac = null, ScreenOrientation dir = ScreenOrientation.Portrait)
     {
         // Clears any running timer before each show or hide, so timers never stack.
         CancelInvoke();

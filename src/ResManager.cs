@@ -76,7 +76,7 @@ public class ResManager : MonoBehaviour
         AppDefine.ELocalType et = (AppDefine.ELocalType)info.FileType;
         switch(et)
         {
-            case AppDefine.ELocalType.ePrefab:
+            case AppDefine.ELocalType.Model:
                 assetInfo.IgnorePlatform = false;
                 LoadPrefab(assetInfo, func);
                 break;

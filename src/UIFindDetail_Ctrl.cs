@@ -1,5 +1,3 @@
-using Data;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Utility;
@@ -180,7 +178,7 @@ public class UIFindDetail_Ctrl: UIWindowBase
             // flips only on an empty error, and the text is refreshed either way.
             if (mHasCollect)
             {
-                var req = new PackDefine.ActionCollect();
+                var req = new ActionCollect();
                 req.sendUid = GameManager.Instance.DataMgr.userData.ackData.ID;
                 req.sendProductId = (int)mProductInfo.ID;
                 req.sendAdd = false;
@@ -203,7 +201,7 @@ public class UIFindDetail_Ctrl: UIWindowBase
             }
             else
             {
-                var req = new PackDefine.ActionCollect();
+                var req = new ActionCollect();
                 req.sendUid = GameManager.Instance.DataMgr.userData.ackData.ID;
                 req.sendProductId = (int)mProductInfo.ID;
                 req.sendAdd = true;

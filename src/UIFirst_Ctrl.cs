@@ -1,6 +1,4 @@
 using System.Collections;
-using Data;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,3 @@
-using Data;
-using Logic;
-using UI;
 
 
 /// <summary>

@@ -273,8 +273,8 @@ public class UIScan_Ctrl : UIWindowBase
             if (AppDefine.IsVip())
             {
                 //如果是Vip会员
-                if (mProductInfo.FileType == (int)AppDefine.ELocalType.Chroma ||
-                    mProductInfo.FileType == (int)AppDefine.ELocalType.ChromaVideo)
+                if (mProductInfo.FileType == (int)AppDefine.ELocalType.GreenPic3d ||
+                    mProductInfo.FileType == (int)AppDefine.ELocalType.GreenVideo)
                 {
                     //代表当前为本地资源
                     btnUpload.gameObject.SetActive(true);
@@ -306,9 +306,9 @@ public class UIScan_Ctrl : UIWindowBase
         if (mProductInfo.FileType > 0)
         {
             bool pic = false;
-            if (mProductInfo.FileType == (int)AppDefine.ELocalType.PersonTopic ||
-                mProductInfo.FileType == (int)AppDefine.ELocalType.Product ||
-                mProductInfo.FileType == (int)AppDefine.ELocalType.Chroma)
+            if (mProductInfo.FileType == (int)AppDefine.ELocalType.PicLeftRight ||
+                mProductInfo.FileType == (int)AppDefine.ELocalType.PicUpDown ||
+                mProductInfo.FileType == (int)AppDefine.ELocalType.GreenPic3d)
             {
                 pic = true;
             }
@@ -1115,9 +1115,9 @@ public class UIScan_Ctrl : UIWindowBase
                     // VideoPrefab/video3. If it is missing, no player is created and no points are
                     // charged.
                     GameObject prefab = Resources.Load(string.Format("VideoPrefab/video{0}", mProductInfo.FileType)) as GameObject;
-					bool isPic = mProductInfo.FileType == (int)AppDefine.ELocalType.PersonTopic || mProductInfo.FileType == (int)AppDefine.ELocalType.Product;
-					bool isChoma = mProductInfo.FileType == (int)AppDefine.ELocalType.Chroma;
-                    bool isChromaVideo = mProductInfo.FileType == (int)AppDefine.ELocalType.ChromaVideo;
+					bool isPic = mProductInfo.FileType == (int)AppDefine.ELocalType.PicLeftRight || mProductInfo.FileType == (int)AppDefine.ELocalType.PicUpDown;
+					bool isChoma = mProductInfo.FileType == (int)AppDefine.ELocalType.GreenPic3d;
+                    bool isChromaVideo = mProductInfo.FileType == (int)AppDefine.ELocalType.GreenVideo;
 					if (prefab)
                     {
                         GameObject tlObj = GameObject.Instantiate(Resources.Load("GyroCam")) as GameObject;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using BonusPlatform.Controllers;
 
 /// <summary>
 /// Main screen hosting the home, category and user tabs; the Android back key needs two presses

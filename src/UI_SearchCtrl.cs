@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
-using BonusPlatform.Module.Timer;
 using DG.Tweening;
 
 public class UI_SearchCtrl : UIWindowBase

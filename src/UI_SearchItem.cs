@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using BonusPlatform.Module.Timer;
 
 /// <summary>
 /// Single row in the search results.

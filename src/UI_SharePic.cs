@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using LitJson;
 using System.IO;
-using BonusPlatform.Module.Timer;
 
 /// <summary>
 /// Sharing page. Data is either a Texture2D for a picture or a string path for a video.

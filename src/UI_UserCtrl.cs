@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Tool;
-using BonusPlatform.Controllers;
 
 /// <summary>
 /// User-centre tab: login state, favourites, custom items, offline cache and VIP links.

@@ -64,8 +64,8 @@ public class AppVersionAck
 }
 
 /// <summary>
-/// ActionID is the request path. pack fills Param before sending. The base unPack does nothing, so
-/// unPackData and respondSucess must already be set when subclasses read them.
+/// ActionID is the request path. pack fills Param before sending. NetHttp sets unPackData (the
+/// answer read as the RespondBase envelope) and respondSucess (its code is NETSUCCESS) before unPack.
 /// </summary>
 public class ActionBase
 {
