@@ -39,6 +39,7 @@ namespace UnityEngine.UI
         public void Clear() { }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
