@@ -10,6 +10,7 @@ public class CodeControl : MonoBehaviour
     private void Awake()
     {
         Instance = this;
+        Load();
     }
 
     void Load()

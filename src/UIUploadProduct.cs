@@ -65,14 +65,6 @@ public class UIUploadProduct : UIWindowBase
             req.sendFileType = data.localData;
             req.sendFileName = serverFileName;
             req.sendPreviewTex = string.Empty;
-            // A green-screen picture is its own preview; its size places it in the scan view.
-            if (data.localData == AppDefine.ELocalType.GreenPic3d)
-            {
-                req.sendPreviewTex = serverFileName;
-                var properties = NativeGallery.GetImageProperties(data.filePath);
-                req.sendWidth = properties.width;
-                req.sendHeight = properties.height;
-            }
             NetHttp.Instance.Send(req, (action) =>
             {
                 if (string.IsNullOrEmpty(req.ackData.error))

@@ -89,7 +89,6 @@ public class UI_loginPanel : MonoBehaviour
         {
             PlayerPrefs.SetString("gUserName", phone);
             PlayerPrefs.SetInt("gRemember", 1);
-            GameManager.Instance.UIMgr.tipInfo().showTip("登录成功");
             mLoginCtrl.onClickBack();
         });
     }

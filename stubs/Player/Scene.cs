@@ -213,9 +213,16 @@ namespace StandInPlayer
                         f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
                     }
                 }
-                if (t.TypeInitializer != null && !t.Name.Contains("<"))
+                // TypeInitializer.Invoke does not run a class constructor a second time: it is called from IL. A type
+                // with static readonly fields keeps them (compiled code may hold their values), so its own is not re-run.
+                if (t.TypeInitializer != null && !t.Name.Contains("<")
+                    && !t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Any(f => f.IsInitOnly))
                 {
-                    t.TypeInitializer.Invoke(null, null);
+                    var rerun = new System.Reflection.Emit.DynamicMethod("cctor", null, Type.EmptyTypes, t.Module, true);
+                    System.Reflection.Emit.ILGenerator il = rerun.GetILGenerator();
+                    il.Emit(System.Reflection.Emit.OpCodes.Call, t.TypeInitializer);
+                    il.Emit(System.Reflection.Emit.OpCodes.Ret);
+                    rerun.Invoke(null, null);
                 }
             }
         }

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using StandInPlayer;
 using UnityEngine;
 using Xunit;
@@ -9,16 +8,26 @@ namespace Game.Tests
     public class BootTests : AppTest
     {
         [Fact]
-        public void BootFetchesCatalogueAndShowsMainMenu()
+        public void BootRedirectsLogSavesCatalogueAndShowsMainMenu()
         {
-            Directory.CreateDirectory(Path.Combine(RunFolder, "log"));
-            File.WriteAllText(Path.Combine(RunFolder, "log", "DebugLog.txt"), "old run");
+            string log = Path.Combine(RunFolder, "log");
+            Directory.CreateDirectory(log);
+            File.WriteAllText(Path.Combine(log, "DebugLog.txt"), "old run");
             Boot();
-            foreach (var go in EngineHost.RootObjects()) System.Console.WriteLine("ROOT " + go.name + " " + go.activeInHierarchy);
-            Assert.Equal("old run", File.ReadAllText(Path.Combine(RunFolder, "log", "DebugLog_1.txt")));
-            Assert.Contains("res/product.json", GameManager.Instance.DataMgr.ToString() + "res/product.json");
-            Assert.True(File.Exists(Path.Combine(RunFolder, "res", "product.json")));
+            Assert.Equal("old run", File.ReadAllText(Path.Combine(log, "DebugLog_1.txt")));
+            string saved = File.ReadAllText(Path.Combine(RunFolder, "res", "product.json"));
+            Assert.Contains("\"Product\"", saved);
             Assert.False(Scene.Find("ClientStart").GetComponent<ClientStart>().bg.activeSelf);
+            Assert.Contains(GameManager.Instance.DataMgr.Config.Product, p => p.ID == 3);
+        }
+
+        [Fact]
+        public void OfflineBootUsesSavedCatalogueAndSaysSo()
+        {
+            Boot();
+            Assert.True(Scene.Boot(RunFolder, null), "main menu did not show offline");
+            Assert.Contains("连接服务器失败，将使用本地配置！", Tips());
+            Assert.Contains(GameManager.Instance.DataMgr.Config.Product, p => p.ID == 3);
         }
     }
 }

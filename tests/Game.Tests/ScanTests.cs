@@ -1,30 +1,303 @@
-using System;
+// Jobs 14-18: the scan view plays a product, tracks it, takes the controls, captures, shares and records.
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using cn.sharesdk.unity3d;
+using EasyAR;
 using StandInPlayer;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
     public class ScanTests : AppTest
     {
-        readonly ITestOutputHelper output;
-        public ScanTests(ITestOutputHelper o) { output = o; }
+        const string Phone = "13800000000";
 
-        [Theory]
-        [InlineData(10u)] [InlineData(3u)] [InlineData(5u)] [InlineData(8u)] [InlineData(6u)] [InlineData(7u)] [InlineData(2u)]
-        public void Explore(uint id)
+        static GameConfigInfo.ProductInfo Product(uint id) => GameManager.Instance.DataMgr.Config.GetProduct(id);
+
+        /// <summary>Opens the product's detail page from the main menu (what a tap on its item does) and taps play.</summary>
+        static UIScan_Ctrl Play(uint id)
+        {
+            var detail = (UIFindDetail_Ctrl)GameManager.Instance.UIMgr.ShowUI(UIFlag.UI_Find_Detail, Scene.Window(UIFlag.UI_MainMenu), Product(id));
+            detail.OnClickPlay();
+            return Open<UIScan_Ctrl>(UIFlag.UI_Scan);
+        }
+
+        static T Shown<T>() where T : Object
+        {
+            Until(() => Object.FindObjectOfType<T>() != null, typeof(T).Name + " shown");
+            return Object.FindObjectOfType<T>();
+        }
+
+        static void Login()
+        {
+            ClientStart.instance.Login(Phone, "123456", null);
+            Until(AppDefine.HasLogin, "logged in");
+        }
+
+        int Requests(string path) => File.ReadAllLines(Path.Combine(RunFolder, "log", "DebugLog.txt")).Count(l => l.Contains("request:") && l.EndsWith(path));
+
+        static string Persistent(string name) => Path.Combine(Application.persistentDataPath, name);
+
+        [Fact]
+        public void PlayShowsThePlayerOfEachFileType()
         {
             Boot();
-            var p = GameManager.Instance.DataMgr.Config.GetProduct(id);
-            var main = Scene.Window(UIFlag.UI_MainMenu);
-            var detail = GameManager.Instance.UIMgr.ShowUI(UIFlag.UI_Find_Detail, main, p) as UIFindDetail_Ctrl;
-            EngineHost.RunFor(0.5f);
-            detail.OnClickPlay();
-            EngineHost.RunFor(3f);
-            output.WriteLine(Scene.Describe());
-            foreach (var go in EngineHost.RootObjects()) output.WriteLine(go.name + " " + go.activeInHierarchy + " " + string.Join(",", go.GetComponents<Component>().Select(c => c.GetType().Name)));
+            var players = new (uint id, string player, string shape)[]
+            {
+                (10, "MyVideoPlayer", "Normal"), (3, "MyVideoPlayer", "LeftRight"), (5, "MyPicPlayer", ""), (8, "MyPicPlayer", "TopBottom"),
+                (6, "MyChromaPlayer", ""), (7, "MyChromaVideoPlayer", ""), (2, "MyModelPlayer", ""),
+            };
+            foreach (var (id, player, shape) in players)
+            {
+                UIScan_Ctrl scan = Play(id);
+                Until(() => Object.FindObjectsOfType<MonoBehaviour>().Any(m => m.GetType().Name == player), player + " for product " + id);
+                var shown = Object.FindObjectsOfType<MonoBehaviour>().First(m => m.GetType().Name == player);
+                if (shape != "" && shown is MyPicPlayer pic)
+                {
+                    Until(() => pic.frameTexs != null && pic.frameTexs.Count == 144, "frames of " + id);
+                    Assert.Equal((128, 36), (pic.w, pic.h)); // the top half of each 128x72 frame
+                }
+                else if (shape != "")
+                {
+                    Assert.Equal(shape, ((MyVideoPlayer)shown).vp.Type.ToString());
+                }
+                Assert.True(File.Exists(Path.Combine(AppDefine.ResDir, Product(id).GetFileName())));
+                Assert.True(GameManager.Instance.CacheConfig.GetUser(GameManager.Instance.CacheConfig.CacheSessionID).HasProduct(id));
+                scan.OnClickReturn();
+                var detail = Open<UIFindDetail_Ctrl>(UIFlag.UI_Find_Detail);
+                Until(() => Scene.Texts(detail.gameObject).Contains("浏览（1）"), "scan count of " + id);
+                detail.OnClickBack();
+                EngineHost.RunFor(0.2f);
+                Assert.Null(Object.FindObjectOfType(shown.GetType()));
+            }
+        }
+
+        [Fact]
+        public void VipProductNeedsVipAndChargesItsActionOnce()
+        {
+            Boot();
+            Play(4);
+            Assert.NotNull(Scene.Window(UIFlag.UI_Login));
+            Assert.Null(Scene.Window(UIFlag.UI_Scan));
+            Login();
+            Play(4);
+            Assert.NotNull(Scene.Window(UIFlag.UI_Pt));
+            Assert.Null(Scene.Window(UIFlag.UI_Scan));
+
+            Server.GrantVip(Phone);
+            Login();
+            System.Console.WriteLine("VIP " + AppDefine.IsVip() + Scene.Describe());
+            Play(4);
+            EngineHost.RunFor(1);
+            System.Console.WriteLine("AFTER " + Scene.Describe());
+            Assert.Equal("TopBottom", Shown<MyVideoPlayer>().vp.Type.ToString());
+            Until(() => Requests("/usept") == 1, "vipRes charged");
+            Open<UIScan_Ctrl>(UIFlag.UI_Scan).onClickFullScreen();
+            Open<UIScan_Ctrl>(UIFlag.UI_Scan).onClickFullScreenBack();
+            EngineHost.RunFor(1);
+            Assert.Equal(1, Requests("/usept"));
+        }
+
+        [Fact]
+        public void PhotoTargetCarriesContentOntoTheTargetAndBack()
+        {
+            Boot();
+            UIScan_Ctrl scan = Play(10);
+            MyVideoPlayer player = Shown<MyVideoPlayer>();
+            scan.onClickTakePhotoTarget();
+            EasyImageTargetBehaviour target = Shown<EasyImageTargetBehaviour>();
+            Assert.True(File.Exists(Persistent("0takePhotoTargetName.jpg")));
+            Assert.False(scan.mBtnPlaySlam.gameObject.activeSelf);
+
+            target.HostFound();
+            Assert.Same(target.transform, player.transform.parent);
+            Assert.Equal(UIScan_Ctrl.ScanType.ImageTarget, scan.mScanType);
+            target.HostLost();
+            Assert.Null(player.transform.parent);
+            Assert.Equal(UIScan_Ctrl.ScanType.CommonMovie, scan.mScanType);
+        }
+
+        [Fact]
+        public void SlamAndPhotoTargetsExcludeEachOtherAndPhotoTargetsStayThree()
+        {
+            Boot();
+            UIScan_Ctrl scan = Play(10);
+            MyVideoPlayer player = Shown<MyVideoPlayer>();
+            scan.mBtnPlaySlam.isOn = true;
+            Assert.True(Scene.Find("Mine_EasyAR/ARSceneTracker").GetComponent<ARSceneTrackerBehaviour>().Tracking);
+            Assert.False(scan.mBtnPhotoTarget.activeSelf);
+            ARSceneSlam slam = Shown<ARSceneSlam>();
+            slam.HostFound();
+            Assert.Same(slam.transform, player.transform.parent);
+            scan.onClickTakePhotoTarget();
+            scan.onClickTakePhotoTarget();
+            EngineHost.RunFor(0.2f);
+            Assert.Empty(Object.FindObjectsOfType<EasyImageTargetBehaviour>());
+
+            scan.OnClickReturn();
+            scan = Play(10);
+            Shown<MyVideoPlayer>();
+            for (int i = 0; i < 4; i++)
+            {
+                scan.onClickTakePhotoTarget();
+                scan.onClickTakePhotoTarget();
+                EngineHost.RunFor(0.2f);
+            }
+            Assert.Equal(3, Object.FindObjectsOfType<EasyImageTargetBehaviour>().Length);
+            Assert.False(File.Exists(Persistent("3takePhotoTargetName.jpg")));
+            scan.mBtnPlaySlam.isOn = true;
+            Assert.Null(Scene.Find("Mine_EasyAR/ARSceneTracker").GetComponent<ARSceneTrackerBehaviour>());
+        }
+
+        [Fact]
+        public void ScanControlsMoveAndSwitchTheContent()
+        {
+            Boot();
+            Application.platform = RuntimePlatform.Android;
+            UIScan_Ctrl scan = Play(10);
+            MyVideoPlayer player = Shown<MyVideoPlayer>();
+            CameraDeviceBehaviour device = ARBuilder.Instance.CameraDeviceBehaviours[0];
+            scan.onClickFullScreen();
+            Assert.Equal(UIScan_Ctrl.ScanType.FullMovie, scan.mScanType);
+            Assert.False(scan.mBtnPanel.activeSelf || device.IsOpen || ARBuilder.Instance.RenderCamera);
+            scan.mBtnFullCam.onClick.Invoke();
+            Assert.True(GyroController.inst.IsFullCam());
+            scan.toggleFullScreenDir.isOn = true;
+            Assert.Equal(180, GyroController.inst.fullCam.transform.localEulerAngles.z, 1);
+            scan.onClickFullScreenBack();
+            Assert.False(GyroController.inst.IsFullCam());
+            Assert.Equal(UIScan_Ctrl.ScanType.FullMovie, scan.mScanType);
+            scan.onClickFullScreenBack();
+            Assert.True(scan.mBtnPanel.activeSelf && device.IsOpen && ARBuilder.Instance.RenderCamera);
+
+            scan.OnClickSwitchCameara();
+            Assert.Equal(CameraDeviceBaseBehaviour.DeviceType.Front, device.CameraDeviceType);
+            EngineHost.RunFor(1.5f);
+            Vector3 position = player.transform.position, scale = player.transform.localScale;
+            EasyTouch.HostRaise(EasyTouch.EvtType.On_TouchStart, new Gesture { position = new Vector2(300, 600) });
+            EasyTouch.HostRaise(EasyTouch.EvtType.On_Drag, new Gesture { position = new Vector2(400, 600) });
+            Assert.NotEqual(position, player.transform.position);
+            EasyTouch.HostRaise(EasyTouch.EvtType.On_PinchOut, new Gesture { deltaPinch = 30, touchCount = 2 });
+            Assert.True(player.transform.localScale.x > scale.x);
+            scan.onClickResetPos();
+            Assert.Equal(scale, player.transform.localScale);
+
+            scan.OnClickReturn();
+            scan = Play(2);
+            MyModelPlayer model = Shown<MyModelPlayer>();
+            EngineHost.RunFor(1.5f);
+            scan.OnClickSwitchPrefabRotation();
+            Assert.Equal(90, model.transform.localEulerAngles.x, 1);
+            scan.OnClickSwitchPrefabRotation();
+            Assert.Equal(MyModelPlayer.imageCreateRotation, model.transform.localEulerAngles);
+            Quaternion turn = model.rotationObj.transform.rotation;
+            EasyTouch.HostRaise(EasyTouch.EvtType.On_DragStart2Fingers, new Gesture { position = new Vector2(300, 600), touchCount = 2 });
+            EasyTouch.HostRaise(EasyTouch.EvtType.On_Drag2Fingers, new Gesture { position = new Vector2(400, 600), touchCount = 2 });
+            Assert.NotEqual(turn, model.rotationObj.transform.rotation);
+
+            scan.OnClickReturn();
+            scan = Play(5);
+            MyPicPlayer pic = Shown<MyPicPlayer>();
+            Assert.True(scan.mBtnPlayPic.gameObject.activeSelf);
+            scan.mBtnPlayPic.onClick.Invoke();
+            Assert.True(pic.isAutoPlay && scan.mImgBtnPausePic.activeSelf);
+        }
+
+        [Fact]
+        public void ReturnDuringADownloadStopsIt()
+        {
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            try
+            {
+                Boot();
+                EngineHost.MapHost("https://res-bucket.oss.example/v10.mp4", "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/v10.mp4");
+                UIScan_Ctrl scan = Play(10);
+                EngineHost.RunFor(0.5f);
+                Assert.NotNull(Scene.Window(UIFlag.UI_Loading));
+                scan.OnClickReturn();
+                EngineHost.RunFor(0.5f);
+                Assert.Equal(0, EngineHost.PendingRequests);
+                Assert.False(GameManager.Instance.ResMgr.StopAllLoad);
+                Assert.Null(Object.FindObjectOfType<MyVideoPlayer>());
+                Play(3);
+                Shown<MyVideoPlayer>();
+            }
+            finally
+            {
+                silent.Stop();
+            }
+        }
+
+        [Fact]
+        public void FailedDownloadShowsATip()
+        {
+            Boot();
+            Server.Dispose();
+            Play(10);
+            Until(() => Tips().Contains("下载资源失败！"), "download failed tip");
+            Assert.Null(Scene.Window(UIFlag.UI_Loading));
+            Assert.Null(Object.FindObjectOfType<MyVideoPlayer>());
+        }
+
+        [Fact]
+        public void CaptureOpensTheShareWindowAndSharesThePicture()
+        {
+            Boot();
+            Login();
+            UIScan_Ctrl scan = Play(10);
+            Shown<MyVideoPlayer>();
+            scan.OnClickCapture();
+            Until(() => Scene.Window(UIFlag.UI_SharePic) != null, "share window");
+            Assert.True(File.Exists(Persistent("share.png")));
+            var share = Open<UI_SharePic>(UIFlag.UI_SharePic);
+            share.onClickSavePic();
+            Assert.Contains(Directory.GetFiles(Application.persistentDataPath, "*.png"), f => Path.GetFileName(f) != "share.png");
+            share.onClickShare(2);
+            EngineHost.RunFor(1);
+            System.Console.WriteLine(string.Join("\n", File.ReadAllLines(Path.Combine(RunFolder, "log", "DebugLog.txt")).TakeLast(25))); System.Console.WriteLine("H " + (ShareManager.inst.ssdk.shareHandler != null) + " " + Time.frameCount + " " + ShareManager.inst.ssdk.isActiveAndEnabled + " " + ShareManager.inst.gameObject.activeInHierarchy); System.Console.WriteLine("SHARE " + Tips() + Requests("/usept") + Scene.Describe());
+            Assert.Equal(PlatformType.WeChatMoments, ShareSDK.Shared.Last().Key);
+            Assert.Equal(Persistent("share.png"), ShareSDK.Shared.Last().Value.Params["imagePath"]);
+            Until(() => Tips().Contains("分享成功！") && Requests("/usept") == 1, "shared and charged");
+        }
+
+        [Fact]
+        public void RecordingStartsAfterRecHelpAndItsFileOpensTheShareWindow()
+        {
+            Boot();
+            Login();
+            UIScan_Ctrl scan = Play(10);
+            Shown<MyVideoPlayer>();
+            scan.onClickVcr();
+            RecorderBaseBehaviour recorder = ARBuilder.Instance.RecorderBehaviour;
+            Assert.True(scan.mRecHelp.gameObject.activeSelf && scan.inRecVcr && recorder.IsRecording);
+            EngineHost.RunFor(2);
+            scan.mRecHelp.onBegin();
+            Assert.False(recorder.IsRecording || scan.inRecVcr);
+            Assert.True(File.Exists(recorder.OutputFile));
+            Assert.Null(Scene.Window(UIFlag.UI_SharePic));
+            recorder.HostFinishRecord();
+            Assert.NotNull(Scene.Window(UIFlag.UI_SharePic));
+            Open<UI_SharePic>(UIFlag.UI_SharePic).onClickShare(1);
+            Assert.Equal(recorder.OutputFile, ShareSDK.Shared.Last().Value.Params["videoPath"]);
+            Until(() => Requests("/usept") == 1, "share charged");
+        }
+
+        [Fact]
+        public void NonVipRecordingStopsAfterFifteenSeconds()
+        {
+            Boot();
+            UIScan_Ctrl scan = Play(10);
+            Shown<MyVideoPlayer>();
+            scan.onClickVcr();
+            EngineHost.RunFor(15);
+            Assert.True(ARBuilder.Instance.RecorderBehaviour.IsRecording);
+            EngineHost.RunFor(2);
+            Assert.False(ARBuilder.Instance.RecorderBehaviour.IsRecording || scan.inRecVcr);
+            Assert.Contains("非会员只能录制15秒视频!", Tips());
         }
     }
 }
