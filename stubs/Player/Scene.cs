@@ -107,7 +107,9 @@ namespace StandInPlayer
         public static bool Boot(string runFolder, string serverBaseUrl, double wallSeconds = 30)
         {
             Load(runFolder, serverBaseUrl);
-            return EngineHost.RunUntil(() => Window(UIFlag.UI_MainMenu) != null, wallSeconds);
+            // Then lets the home page's first downloads (previews) finish, as a user waits for the screen to settle.
+            return EngineHost.RunUntil(() => Window(UIFlag.UI_MainMenu) != null, wallSeconds)
+                && EngineHost.RunUntil(() => EngineHost.PendingRequests == 0, wallSeconds);
         }
 
         /// <summary>The window of that flag when it is open.</summary>

@@ -258,7 +258,7 @@ namespace Game.Tests
             Assert.Contains(Directory.GetFiles(Application.persistentDataPath, "*.png"), f => Path.GetFileName(f) != "share.png");
             share.onClickShare(2);
             EngineHost.RunFor(1);
-            System.Console.WriteLine(string.Join("\n", File.ReadAllLines(Path.Combine(RunFolder, "log", "DebugLog.txt")).TakeLast(25))); System.Console.WriteLine("H " + (ShareManager.inst.ssdk.shareHandler != null) + " " + Time.frameCount + " " + ShareManager.inst.ssdk.isActiveAndEnabled + " " + ShareManager.inst.gameObject.activeInHierarchy); System.Console.WriteLine("SHARE " + Tips() + Requests("/usept") + Scene.Describe());
+            System.Console.WriteLine(string.Join("\n", File.ReadAllLines(Path.Combine(RunFolder, "log", "DebugLog.txt")).TakeLast(25))); System.Console.WriteLine("A " + ((System.Collections.ICollection)typeof(ShareSDK).GetField("answers", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(ShareManager.inst.ssdk)).Count + " " + ShareSDK.Shared.Count); System.Console.WriteLine("H " + (ShareManager.inst.ssdk.shareHandler != null) + " " + Time.frameCount + " " + ShareManager.inst.ssdk.isActiveAndEnabled + " " + ShareManager.inst.gameObject.activeInHierarchy); System.Console.WriteLine("SHARE " + Tips() + Requests("/usept") + Scene.Describe());
             Assert.Equal(PlatformType.WeChatMoments, ShareSDK.Shared.Last().Key);
             Assert.Equal(Persistent("share.png"), ShareSDK.Shared.Last().Value.Params["imagePath"]);
             Until(() => Tips().Contains("分享成功！") && Requests("/usept") == 1, "shared and charged");
