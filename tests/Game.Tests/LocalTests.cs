@@ -115,7 +115,7 @@ namespace Game.Tests
             Assert.Equal(recorded, AppDefine.LocalVideoUrl);
             var bd = Object.FindObjectOfType<MyPicBd>();
             UITipLoading loading = GameManager.Instance.UIMgr.tipLoading();
-            Until(() => Scene.Texts(loading.gameObject).Contains("AI识别中:75%"), "segmentation progress");
+            if (!EngineHost.RunUntil(() => Scene.Texts(loading.gameObject).Contains("AI识别中:75%"), 20)) { System.Console.WriteLine("TIPS " + Tips() + " LOAD " + string.Join(",", Scene.Texts(loading.gameObject))); System.Console.WriteLine(File.ReadAllText(Path.Combine(RunFolder, "log", "DebugLog.txt"))); Assert.Fail("x"); }
             Until(() => bd.mediaGo != null, "segmented frames shown");
             Assert.Equal(2, bd.frameTexs.Count);
             Assert.Equal(recorded, bd.mediaGo.GetComponent<RenderHeads.Media.AVProVideo.MediaPlayer>().m_VideoPath);

@@ -256,6 +256,7 @@ namespace Game.Tests
             var share = Open<UI_SharePic>(UIFlag.UI_SharePic);
             share.onClickSavePic();
             Assert.Contains(Directory.GetFiles(Application.persistentDataPath, "*.png"), f => Path.GetFileName(f) != "share.png");
+            var orig = ShareManager.inst.ssdk.shareHandler; ShareManager.inst.ssdk.shareHandler = (a, b, c, d) => { System.Console.WriteLine("STATE " + b + " " + ShareSDK.HostNextState); orig(a, b, c, d); };
             share.onClickShare(2);
             EngineHost.RunFor(1);
             System.Console.WriteLine(string.Join("\n", File.ReadAllLines(Path.Combine(RunFolder, "log", "DebugLog.txt")).TakeLast(25))); System.Console.WriteLine("A " + ((System.Collections.ICollection)typeof(ShareSDK).GetField("answers", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(ShareManager.inst.ssdk)).Count + " " + ShareSDK.Shared.Count); System.Console.WriteLine("H " + (ShareManager.inst.ssdk.shareHandler != null) + " " + Time.frameCount + " " + ShareManager.inst.ssdk.isActiveAndEnabled + " " + ShareManager.inst.gameObject.activeInHierarchy); System.Console.WriteLine("SHARE " + Tips() + Requests("/usept") + Scene.Describe());
