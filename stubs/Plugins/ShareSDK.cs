@@ -37,7 +37,7 @@ namespace cn.sharesdk.unity3d
         public delegate void EventHandler(int reqID, ResponseState state, PlatformType type, Hashtable data);
         public EventHandler authHandler, shareHandler, showUserHandler;
 
-        public static readonly List<KeyValuePair<PlatformType, ShareContent>> Shared = new List<KeyValuePair<PlatformType, ShareContent>>();
+        public static List<KeyValuePair<PlatformType, ShareContent>> Shared = new List<KeyValuePair<PlatformType, ShareContent>>();
         public static ResponseState HostNextState = ResponseState.Success;
 
         static int lastReqID;

@@ -12,11 +12,11 @@ namespace Game.Tests
     {
         const string Phone = "13800000000";
 
-        /// <summary>Boots, has the server grant VIP (vipLvl > 0: super VIP) unless vipLvl is null, and logs in as the program does.</summary>
-        void BootAndLogIn(int? vipLvl)
+        /// <summary>Boots, has the server grant VIP (vipLvl > 0: super VIP) and logs in as the program does.</summary>
+        void BootAndLogIn(int vipLvl)
         {
             Boot();
-            if (vipLvl != null) Server.GrantVip(Phone, vipLvl.Value, 30);
+            Server.GrantVip(Phone, vipLvl, 30);
             bool done = false;
             ClientStart.instance.Login(Phone, "123456", () => done = true);
             Until(() => done, "logged in");
@@ -31,8 +31,8 @@ namespace Game.Tests
             return Open<UIScan_Ctrl>(UIFlag.UI_Scan);
         }
 
-        /// <summary>The file the pickers give under the Editor platform (Application.dataPath + "/../name").</summary>
-        string EditorPick(string name, byte[] bytes)
+        /// <summary>A file in the run folder: where the pickers look under the Editor platform (Application.dataPath + "/../name").</summary>
+        string RunFile(string name, byte[] bytes)
         {
             File.WriteAllBytes(Path.Combine(RunFolder, name), bytes);
             return Path.Combine(RunFolder, name);
@@ -51,7 +51,7 @@ namespace Game.Tests
         public void PickedVideoShowsInScanViewAndVipUploadsItToMyProducts()
         {
             BootAndLogIn(0);
-            EditorPick("test.mp4", new byte[] { 0, 0, 0, 24, 102, 116, 121, 112 });
+            RunFile("test.mp4", new byte[] { 0, 0, 0, 24, 102, 116, 121, 112 });
             UIScan_Ctrl scan = ChooseLocal("onClickGreenVideo");
             RecordLocalPanel panel = scan.mRcordLocalPanel;
             Assert.True(panel.gameObject.activeSelf && panel.btnChooseVideo.gameObject.activeSelf && panel.btnDouPai.gameObject.activeSelf);
@@ -87,7 +87,7 @@ namespace Game.Tests
         public void BdPicAndBd3dGoThroughBodySegmentationAndSuperVipSetsFrameCount()
         {
             BootAndLogIn(1);
-            EditorPick("BDTestmp4.mp4-1.jpg", RedDotPng());
+            RunFile("BDTestmp4.mp4-1.jpg", RedDotPng());
             UIScan_Ctrl scan = ChooseLocal("onClickBdPic");
             Assert.True(scan.mRcordLocalPanel.btnChoosePic.gameObject.activeSelf);
             Assert.False(scan.mRcordLocalPanel.frameInputPanel.activeSelf);
@@ -115,7 +115,8 @@ namespace Game.Tests
             Assert.Equal(recorded, AppDefine.LocalVideoUrl);
             var bd = Object.FindObjectOfType<MyPicBd>();
             UITipLoading loading = GameManager.Instance.UIMgr.tipLoading();
-            if (!EngineHost.RunUntil(() => Scene.Texts(loading.gameObject).Contains("AI识别中:75%"), 20)) { System.Console.WriteLine("TIPS " + Tips() + " LOAD " + string.Join(",", Scene.Texts(loading.gameObject))); System.Console.WriteLine(File.ReadAllText(Path.Combine(RunFolder, "log", "DebugLog.txt"))); Assert.Fail("x"); }
+            EngineHost.Step();
+            Assert.Equal(new[] { "AI识别中:25%" }, Scene.Texts(loading.gameObject));
             Until(() => bd.mediaGo != null, "segmented frames shown");
             Assert.Equal(2, bd.frameTexs.Count);
             Assert.Equal(recorded, bd.mediaGo.GetComponent<RenderHeads.Media.AVProVideo.MediaPlayer>().m_VideoPath);
@@ -137,7 +138,7 @@ namespace Game.Tests
             Assert.True(scan.mRcordLocalPanel.gameObject.activeSelf);
             Assert.Null(Object.FindObjectOfType<MyPicBd2d>());
 
-            NativeGallery.HostPickImage = EditorPick("note.jpg", System.Text.Encoding.UTF8.GetBytes("不是图片"));
+            NativeGallery.HostPickImage = RunFile("note.jpg", System.Text.Encoding.UTF8.GetBytes("不是图片"));
             scan.mRcordLocalPanel.btnChoosePic.onClick.Invoke();
             Until(() => Tips().Contains("分离图片失败!"), "segmentation failure tip");
             Assert.Null(Open<UITipLoading>(UIFlag.UI_Loading));

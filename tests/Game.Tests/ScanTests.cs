@@ -63,6 +63,7 @@ namespace Game.Tests
                 else if (shape != "")
                 {
                     Assert.Equal(shape, ((MyVideoPlayer)shown).vp.Type.ToString());
+                    Until(() => ((MyVideoPlayer)shown).vp.IsPlaying, "video playing");
                 }
                 Assert.True(File.Exists(Path.Combine(AppDefine.ResDir, Product(id).GetFileName())));
                 Assert.True(GameManager.Instance.CacheConfig.GetUser(GameManager.Instance.CacheConfig.CacheSessionID).HasProduct(id));
@@ -80,24 +81,23 @@ namespace Game.Tests
         {
             Boot();
             Play(4);
-            Assert.NotNull(Scene.Window(UIFlag.UI_Login));
             Assert.Null(Scene.Window(UIFlag.UI_Scan));
+            Open<UI_LoginCtrl>(UIFlag.UI_Login).onClickBack();
             Login();
             Play(4);
-            Assert.NotNull(Scene.Window(UIFlag.UI_Pt));
             Assert.Null(Scene.Window(UIFlag.UI_Scan));
+            Open<UI_Pt>(UIFlag.UI_Pt).OnClickBack();
 
             Server.GrantVip(Phone);
-            Login();
-            System.Console.WriteLine("VIP " + AppDefine.IsVip() + Scene.Describe());
+            ClientStart.instance.Login(Phone, "123456", null);
+            Until(AppDefine.IsVip, "VIP known");
             Play(4);
-            EngineHost.RunFor(1);
-            System.Console.WriteLine("AFTER " + Scene.Describe());
             Assert.Equal("TopBottom", Shown<MyVideoPlayer>().vp.Type.ToString());
             Until(() => Requests("/usept") == 1, "vipRes charged");
-            Open<UIScan_Ctrl>(UIFlag.UI_Scan).onClickFullScreen();
-            Open<UIScan_Ctrl>(UIFlag.UI_Scan).onClickFullScreenBack();
-            EngineHost.RunFor(1);
+            Open<UIScan_Ctrl>(UIFlag.UI_Scan).OnClickReturn();
+            Play(10);
+            Until(() => Object.FindObjectOfType<MyVideoPlayer>()?.vp.Type == VideoPlayerBaseBehaviour.VideoType.Normal, "free product shown");
+            EngineHost.RunFor(0.5f);
             Assert.Equal(1, Requests("/usept"));
         }
 
@@ -116,6 +116,7 @@ namespace Game.Tests
             Assert.Same(target.transform, player.transform.parent);
             Assert.Equal(UIScan_Ctrl.ScanType.ImageTarget, scan.mScanType);
             target.HostLost();
+            EngineHost.RunFor(1);
             Assert.Null(player.transform.parent);
             Assert.Equal(UIScan_Ctrl.ScanType.CommonMovie, scan.mScanType);
         }
@@ -166,11 +167,19 @@ namespace Game.Tests
             scan.mBtnFullCam.onClick.Invoke();
             Assert.True(GyroController.inst.IsFullCam());
             scan.toggleFullScreenDir.isOn = true;
+            scan.toggleFullScreenDir.isOn = false;
             Assert.Equal(180, GyroController.inst.fullCam.transform.localEulerAngles.z, 1);
             scan.onClickFullScreenBack();
             Assert.False(GyroController.inst.IsFullCam());
             Assert.Equal(UIScan_Ctrl.ScanType.FullMovie, scan.mScanType);
-            scan.onClickFullScreenBack();
+            scan.onClickLockFull(false);
+            Vector3 held = player.transform.position;
+            EasyTouch.HostRaise(EasyTouch.EvtType.On_TouchStart, new Gesture { position = new Vector2(300, 600) });
+            EasyTouch.HostRaise(EasyTouch.EvtType.On_Drag, new Gesture { position = new Vector2(400, 600) });
+            Assert.Equal(held, player.transform.position);
+            Input.HostKeyDown(KeyCode.Escape);
+            EngineHost.Step();
+            Assert.Equal(UIScan_Ctrl.ScanType.CommonMovie, scan.mScanType);
             Assert.True(scan.mBtnPanel.activeSelf && device.IsOpen && ARBuilder.Instance.RenderCamera);
 
             scan.OnClickSwitchCameara();
@@ -189,8 +198,9 @@ namespace Game.Tests
             scan = Play(2);
             MyModelPlayer model = Shown<MyModelPlayer>();
             EngineHost.RunFor(1.5f);
+            Vector3 upright = model.transform.localEulerAngles;
             scan.OnClickSwitchPrefabRotation();
-            Assert.Equal(90, model.transform.localEulerAngles.x, 1);
+            Assert.True(Quaternion.Angle(Quaternion.Euler(upright + new Vector3(90, 0, 0)), model.transform.localRotation) < 1);
             scan.OnClickSwitchPrefabRotation();
             Assert.Equal(MyModelPlayer.imageCreateRotation, model.transform.localEulerAngles);
             Quaternion turn = model.rotationObj.transform.rotation;
@@ -217,7 +227,7 @@ namespace Game.Tests
                 EngineHost.MapHost("https://res-bucket.oss.example/v10.mp4", "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/v10.mp4");
                 UIScan_Ctrl scan = Play(10);
                 EngineHost.RunFor(0.5f);
-                Assert.NotNull(Scene.Window(UIFlag.UI_Loading));
+                Assert.Contains("0%", Scene.Texts(Scene.Window(UIFlag.UI_Loading).gameObject));
                 scan.OnClickReturn();
                 EngineHost.RunFor(0.5f);
                 Assert.Equal(0, EngineHost.PendingRequests);
@@ -256,10 +266,7 @@ namespace Game.Tests
             var share = Open<UI_SharePic>(UIFlag.UI_SharePic);
             share.onClickSavePic();
             Assert.Contains(Directory.GetFiles(Application.persistentDataPath, "*.png"), f => Path.GetFileName(f) != "share.png");
-            var orig = ShareManager.inst.ssdk.shareHandler; ShareManager.inst.ssdk.shareHandler = (a, b, c, d) => { System.Console.WriteLine("STATE " + b + " " + ShareSDK.HostNextState); orig(a, b, c, d); };
             share.onClickShare(2);
-            EngineHost.RunFor(1);
-            System.Console.WriteLine(string.Join("\n", File.ReadAllLines(Path.Combine(RunFolder, "log", "DebugLog.txt")).TakeLast(25))); System.Console.WriteLine("A " + ((System.Collections.ICollection)typeof(ShareSDK).GetField("answers", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(ShareManager.inst.ssdk)).Count + " " + ShareSDK.Shared.Count); System.Console.WriteLine("H " + (ShareManager.inst.ssdk.shareHandler != null) + " " + Time.frameCount + " " + ShareManager.inst.ssdk.isActiveAndEnabled + " " + ShareManager.inst.gameObject.activeInHierarchy); System.Console.WriteLine("SHARE " + Tips() + Requests("/usept") + Scene.Describe());
             Assert.Equal(PlatformType.WeChatMoments, ShareSDK.Shared.Last().Key);
             Assert.Equal(Persistent("share.png"), ShareSDK.Shared.Last().Value.Params["imagePath"]);
             Until(() => Tips().Contains("分享成功！") && Requests("/usept") == 1, "shared and charged");
