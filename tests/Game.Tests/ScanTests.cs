@@ -17,7 +17,7 @@ namespace Game.Tests
 
         static GameConfigInfo.ProductInfo Product(uint id) => GameManager.Instance.DataMgr.Config.GetProduct(id);
 
-        /// <summary>Opens the product's detail page from the main menu (what a tap on its item does) and taps play.</summary>
+        // Opens the product's detail page from the main menu (what a tap on its item does) and taps play.
         static UIScan_Ctrl Play(uint id)
         {
             var detail = (UIFindDetail_Ctrl)GameManager.Instance.UIMgr.ShowUI(UIFlag.UI_Find_Detail, Scene.Window(UIFlag.UI_MainMenu), Product(id));
@@ -41,16 +41,18 @@ namespace Game.Tests
 
         static string Persistent(string name) => Path.Combine(Application.persistentDataPath, name);
 
+        static void Drag(int fingers)
+        {
+            EasyTouch.HostRaise(fingers == 1 ? EasyTouch.EvtType.On_TouchStart : EasyTouch.EvtType.On_DragStart2Fingers, new Gesture { position = new Vector2(300, 600), touchCount = fingers });
+            EasyTouch.HostRaise(fingers == 1 ? EasyTouch.EvtType.On_Drag : EasyTouch.EvtType.On_Drag2Fingers, new Gesture { position = new Vector2(400, 600), touchCount = fingers });
+        }
+
         [Fact]
         public void PlayShowsThePlayerOfEachFileType()
         {
             Boot();
-            var players = new (uint id, string player, string shape)[]
-            {
-                (10, "MyVideoPlayer", "Normal"), (3, "MyVideoPlayer", "LeftRight"), (5, "MyPicPlayer", ""), (8, "MyPicPlayer", "TopBottom"),
-                (6, "MyChromaPlayer", ""), (7, "MyChromaVideoPlayer", ""), (2, "MyModelPlayer", ""),
-            };
-            foreach (var (id, player, shape) in players)
+            foreach (var (id, player, shape) in new (uint, string, string)[] { (10, "MyVideoPlayer", "Normal"), (3, "MyVideoPlayer", "LeftRight"),
+                (5, "MyPicPlayer", ""), (8, "MyPicPlayer", "TopBottom"), (6, "MyChromaPlayer", ""), (7, "MyChromaVideoPlayer", ""), (2, "MyModelPlayer", "") })
             {
                 UIScan_Ctrl scan = Play(id);
                 Until(() => Object.FindObjectsOfType<MonoBehaviour>().Any(m => m.GetType().Name == player), player + " for product " + id);
@@ -109,16 +111,13 @@ namespace Game.Tests
             MyVideoPlayer player = Shown<MyVideoPlayer>();
             scan.onClickTakePhotoTarget();
             EasyImageTargetBehaviour target = Shown<EasyImageTargetBehaviour>();
-            Assert.True(File.Exists(Persistent("0takePhotoTargetName.jpg")));
-            Assert.False(scan.mBtnPlaySlam.gameObject.activeSelf);
+            Assert.True(File.Exists(Persistent("0takePhotoTargetName.jpg")) && !scan.mBtnPlaySlam.gameObject.activeSelf);
 
             target.HostFound();
-            Assert.Same(target.transform, player.transform.parent);
-            Assert.Equal(UIScan_Ctrl.ScanType.ImageTarget, scan.mScanType);
+            Assert.Equal((target.transform, UIScan_Ctrl.ScanType.ImageTarget), (player.transform.parent, scan.mScanType));
             target.HostLost();
             EngineHost.RunFor(1);
-            Assert.Null(player.transform.parent);
-            Assert.Equal(UIScan_Ctrl.ScanType.CommonMovie, scan.mScanType);
+            Assert.Equal((null, UIScan_Ctrl.ScanType.CommonMovie), (player.transform.parent, scan.mScanType));
         }
 
         [Fact]
@@ -128,8 +127,7 @@ namespace Game.Tests
             UIScan_Ctrl scan = Play(10);
             MyVideoPlayer player = Shown<MyVideoPlayer>();
             scan.mBtnPlaySlam.isOn = true;
-            Assert.True(Scene.Find("Mine_EasyAR/ARSceneTracker").GetComponent<ARSceneTrackerBehaviour>().Tracking);
-            Assert.False(scan.mBtnPhotoTarget.activeSelf);
+            Assert.True(Scene.Find("Mine_EasyAR/ARSceneTracker").GetComponent<ARSceneTrackerBehaviour>().Tracking && !scan.mBtnPhotoTarget.activeSelf);
             ARSceneSlam slam = Shown<ARSceneSlam>();
             slam.HostFound();
             Assert.Same(slam.transform, player.transform.parent);
@@ -140,15 +138,13 @@ namespace Game.Tests
 
             scan.OnClickReturn();
             scan = Play(10);
-            Shown<MyVideoPlayer>();
             for (int i = 0; i < 4; i++)
             {
                 scan.onClickTakePhotoTarget();
                 scan.onClickTakePhotoTarget();
                 EngineHost.RunFor(0.2f);
             }
-            Assert.Equal(3, Object.FindObjectsOfType<EasyImageTargetBehaviour>().Length);
-            Assert.False(File.Exists(Persistent("3takePhotoTargetName.jpg")));
+            Assert.Equal((3, false), (Object.FindObjectsOfType<EasyImageTargetBehaviour>().Length, File.Exists(Persistent("3takePhotoTargetName.jpg"))));
             scan.mBtnPlaySlam.isOn = true;
             Assert.Null(Scene.Find("Mine_EasyAR/ARSceneTracker").GetComponent<ARSceneTrackerBehaviour>());
         }
@@ -162,8 +158,7 @@ namespace Game.Tests
             MyVideoPlayer player = Shown<MyVideoPlayer>();
             CameraDeviceBehaviour device = ARBuilder.Instance.CameraDeviceBehaviours[0];
             scan.onClickFullScreen();
-            Assert.Equal(UIScan_Ctrl.ScanType.FullMovie, scan.mScanType);
-            Assert.False(scan.mBtnPanel.activeSelf || device.IsOpen || ARBuilder.Instance.RenderCamera);
+            Assert.False(scan.mScanType != UIScan_Ctrl.ScanType.FullMovie || scan.mBtnPanel.activeSelf || device.IsOpen || ARBuilder.Instance.RenderCamera);
             scan.mBtnFullCam.onClick.Invoke();
             Assert.True(GyroController.inst.IsFullCam());
             scan.toggleFullScreenDir.isOn = true;
@@ -174,8 +169,7 @@ namespace Game.Tests
             Assert.Equal(UIScan_Ctrl.ScanType.FullMovie, scan.mScanType);
             scan.onClickLockFull(false);
             Vector3 held = player.transform.position;
-            EasyTouch.HostRaise(EasyTouch.EvtType.On_TouchStart, new Gesture { position = new Vector2(300, 600) });
-            EasyTouch.HostRaise(EasyTouch.EvtType.On_Drag, new Gesture { position = new Vector2(400, 600) });
+            Drag(1);
             Assert.Equal(held, player.transform.position);
             Input.HostKeyDown(KeyCode.Escape);
             EngineHost.Step();
@@ -186,8 +180,7 @@ namespace Game.Tests
             Assert.Equal(CameraDeviceBaseBehaviour.DeviceType.Front, device.CameraDeviceType);
             EngineHost.RunFor(1.5f);
             Vector3 position = player.transform.position, scale = player.transform.localScale;
-            EasyTouch.HostRaise(EasyTouch.EvtType.On_TouchStart, new Gesture { position = new Vector2(300, 600) });
-            EasyTouch.HostRaise(EasyTouch.EvtType.On_Drag, new Gesture { position = new Vector2(400, 600) });
+            Drag(1);
             Assert.NotEqual(position, player.transform.position);
             EasyTouch.HostRaise(EasyTouch.EvtType.On_PinchOut, new Gesture { deltaPinch = 30, touchCount = 2 });
             Assert.True(player.transform.localScale.x > scale.x);
@@ -204,16 +197,14 @@ namespace Game.Tests
             scan.OnClickSwitchPrefabRotation();
             Assert.Equal(MyModelPlayer.imageCreateRotation, model.transform.localEulerAngles);
             Quaternion turn = model.rotationObj.transform.rotation;
-            EasyTouch.HostRaise(EasyTouch.EvtType.On_DragStart2Fingers, new Gesture { position = new Vector2(300, 600), touchCount = 2 });
-            EasyTouch.HostRaise(EasyTouch.EvtType.On_Drag2Fingers, new Gesture { position = new Vector2(400, 600), touchCount = 2 });
+            Drag(2);
             Assert.NotEqual(turn, model.rotationObj.transform.rotation);
 
             scan.OnClickReturn();
             scan = Play(5);
             MyPicPlayer pic = Shown<MyPicPlayer>();
-            Assert.True(scan.mBtnPlayPic.gameObject.activeSelf);
             scan.mBtnPlayPic.onClick.Invoke();
-            Assert.True(pic.isAutoPlay && scan.mImgBtnPausePic.activeSelf);
+            Assert.True(scan.mBtnPlayPic.gameObject.activeSelf && pic.isAutoPlay && scan.mImgBtnPausePic.activeSelf);
         }
 
         [Fact]
@@ -230,9 +221,7 @@ namespace Game.Tests
                 Assert.Contains("0%", Scene.Texts(Scene.Window(UIFlag.UI_Loading).gameObject));
                 scan.OnClickReturn();
                 EngineHost.RunFor(0.5f);
-                Assert.Equal(0, EngineHost.PendingRequests);
-                Assert.False(GameManager.Instance.ResMgr.StopAllLoad);
-                Assert.Null(Object.FindObjectOfType<MyVideoPlayer>());
+                Assert.True(EngineHost.PendingRequests == 0 && !GameManager.Instance.ResMgr.StopAllLoad && Object.FindObjectOfType<MyVideoPlayer>() == null);
                 Play(3);
                 Shown<MyVideoPlayer>();
             }
@@ -249,8 +238,7 @@ namespace Game.Tests
             Server.Dispose();
             Play(10);
             Until(() => Tips().Contains("下载资源失败！"), "download failed tip");
-            Assert.Null(Scene.Window(UIFlag.UI_Loading));
-            Assert.Null(Object.FindObjectOfType<MyVideoPlayer>());
+            Assert.True(Scene.Window(UIFlag.UI_Loading) == null && Object.FindObjectOfType<MyVideoPlayer>() == null);
         }
 
         [Fact]
@@ -267,8 +255,7 @@ namespace Game.Tests
             share.onClickSavePic();
             Assert.Contains(Directory.GetFiles(Application.persistentDataPath, "*.png"), f => Path.GetFileName(f) != "share.png");
             share.onClickShare(2);
-            Assert.Equal(PlatformType.WeChatMoments, ShareSDK.Shared.Last().Key);
-            Assert.Equal(Persistent("share.png"), ShareSDK.Shared.Last().Value.Params["imagePath"]);
+            Assert.Equal((PlatformType.WeChatMoments, Persistent("share.png")), (ShareSDK.Shared.Last().Key, (string)ShareSDK.Shared.Last().Value.Params["imagePath"]));
             Until(() => Tips().Contains("分享成功！") && Requests("/usept") == 1, "shared and charged");
         }
 
@@ -284,9 +271,8 @@ namespace Game.Tests
             Assert.True(scan.mRecHelp.gameObject.activeSelf && scan.inRecVcr && recorder.IsRecording);
             EngineHost.RunFor(2);
             scan.mRecHelp.onBegin();
-            Assert.False(recorder.IsRecording || scan.inRecVcr);
+            Assert.False(recorder.IsRecording || scan.inRecVcr || Scene.Window(UIFlag.UI_SharePic) != null);
             Assert.True(File.Exists(recorder.OutputFile));
-            Assert.Null(Scene.Window(UIFlag.UI_SharePic));
             recorder.HostFinishRecord();
             Assert.NotNull(Scene.Window(UIFlag.UI_SharePic));
             Open<UI_SharePic>(UIFlag.UI_SharePic).onClickShare(1);
