@@ -86,7 +86,7 @@ namespace UnityEngine
             }
             catch (OperationCanceledException) { error = aborted ? "Request aborted" : "Request timeout"; }
             catch (Exception) { error = "Cannot connect to destination host"; }
-            finally { EngineHost.RequestEnded(); Finish(); }
+            finally { Finish(); EngineHost.RequestEnded(); }
         }
 
         bool aborted;

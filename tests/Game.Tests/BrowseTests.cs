@@ -70,7 +70,6 @@ public class BrowseTests : AppTest
     public void HomeTabShowsCarouselRecommendationsAndCategoryLists()
     {
         Boot();
-        float shownAt = Time.time;
         Image[] dots = Enumerable.Range(0, 5).Select(i => Get<Image>(Carousel + "/points/p" + i)).ToArray();
         Assert.Equal(new[] { true, true, false, false, false }, dots.Select(d => d.gameObject.activeSelf));
         Assert.Equal(new[] { 1f, 0.5f }, new[] { dots[0].color.a, dots[1].color.a });
@@ -84,7 +83,10 @@ public class BrowseTests : AppTest
             items.Select(i => $"{i.m_TextName.text} {i.m_TextFilter.text} {i.m_VipFlag.activeSelf} {i.m_RawBg.texture != null}"));
 
         Until(() => dots[1].color.a == 1f, "next page");
+        float shownAt = Time.time;
+        Until(() => dots[0].color.a == 1f, "first page again");
         Assert.InRange(Time.time - shownAt, 1.9f, 2.2f);
+        Until(() => dots[1].color.a == 1f, "next page");
         carousel.OnClickImage();
         Assert.Equal("恐龙模型", DetailTitle());
         Detail().OnClickBack();

@@ -69,6 +69,7 @@ namespace Game.Tests
                 }
                 Assert.True(File.Exists(Path.Combine(AppDefine.ResDir, Product(id).GetFileName())));
                 Assert.True(GameManager.Instance.CacheConfig.GetUser(GameManager.Instance.CacheConfig.CacheSessionID).HasProduct(id));
+                Until(() => EngineHost.PendingRequests == 0, "scan counted");
                 scan.OnClickReturn();
                 var detail = Open<UIFindDetail_Ctrl>(UIFlag.UI_Find_Detail);
                 Until(() => Scene.Texts(detail.gameObject).Contains("浏览（1）"), "scan count of " + id);
