@@ -160,7 +160,7 @@ public class MainPage_RecommandCtrl : MonoBehaviour
 
     void OnLoadEnd(AssetBundleInfo abInfo)
     {
-        if (abInfo != null)
+        if (abInfo != null && mAssetlInfo != null)
         {
             Texture2D t = abInfo.GetTexture(750, 300);
             if (t != null)

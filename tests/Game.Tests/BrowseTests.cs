@@ -97,6 +97,23 @@ public class BrowseTests : AppTest
     }
 
     [Fact]
+    public void CarouselHiddenWhileItsPreviewLoadsLeavesThatPreviewToItsOtherViews()
+    {
+        Boot();
+        Settle();
+        Until(() => Get<Image>(Carousel + "/points/p1").color.a == 1f, "next page, its preview loading");
+        Get<UI_MainMenuCtrl>("ui_mainmenu").OnClickTwoCode();
+        EasyAR.ARBuilder.Instance.ARCameraBehaviours[0].HostTextMessage(Utility.Util.GetCode(2));
+        Settle();
+        Assert.Equal("恐龙模型", DetailTitle());
+        Assert.NotNull(Get<RawImage>("ui_find_detail/m_PreviewImage").texture);
+        Detail().OnClickBack();
+        Open<UI_scanTwoCode>(UIFlag.UI_scanTwoCode).onClickBack();
+        Until(() => Get<Image>(Carousel + "/points/p1").color.a == 1f, "that page again");
+        Assert.NotNull(Get<RawImage>(Carousel + "/m_RawImage").texture);
+    }
+
+    [Fact]
     public void FindTabShowsRandomListedCardAndAnimatesToNext()
     {
         Boot();
