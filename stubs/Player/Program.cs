@@ -1,9 +1,11 @@
 // Stand-in for the Unity player: starts the back-end stand-in, loads the main scene, runs frames and
-// reads typed commands (call, type, wait, show, camera, found, lost, quit) until quit or end of input.
+// reads typed commands (call, tap, drag, touch, key, type, wait, show, camera, found, lost, link, recorded, quit) until
+// quit or end of input. With a back end's URL as second argument it uses that back end instead of starting its own.
 using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace StandInPlayer
@@ -13,9 +15,10 @@ namespace StandInPlayer
         public static int Main(string[] args)
         {
             string runFolder = Path.GetFullPath(args.Length > 0 ? args[0] : "run");
-            using (GameServer.Server server = GameServer.Server.Start())
+            string serverUrl = args.Length > 1 ? args[1] : null;
+            using (GameServer.Server server = serverUrl == null ? GameServer.Server.Start() : null)
             {
-                if (!Scene.Boot(runFolder, server.BaseUrl))
+                if (!Scene.Boot(runFolder, serverUrl ?? server.BaseUrl))
                 {
                     Console.WriteLine("主菜单没有出现");
                 }
@@ -56,12 +59,38 @@ namespace StandInPlayer
                     Console.Write(Scene.Describe());
                     return true;
                 case "wait":
-                    EngineHost.RunFor(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture));
+                    EngineHost.RunFor(Number(rest));
                     return true;
                 case "call":
                     GameObject target = Need(words[1]);
                     string[] callArgs = words.Length > 2 ? words[2].Split(new[] { ' ' }, 2) : new string[0];
                     Scene.Call(target, callArgs[0], callArgs.Length > 1 ? callArgs[1] : null);
+                    break;
+                case "tap":
+                    Send<IPointerClickHandler>(Need(words[1]), h => h.OnPointerClick(new PointerEventData(EventSystem.current)));
+                    break;
+                case "drag":
+                    GameObject dragged = Need(words[1]);
+                    string[] move = words[2].Split(' ');
+                    var drag = new PointerEventData(EventSystem.current) { pressPosition = new Vector2(Screen.width / 2f, Screen.height / 2f) };
+                    drag.position = drag.pressPosition;
+                    Send<IBeginDragHandler>(dragged, h => h.OnBeginDrag(drag));
+                    drag.delta = new Vector2(Number(move[0]), Number(move[1]));
+                    drag.position = drag.pressPosition + drag.delta;
+                    Send<IDragHandler>(dragged, h => h.OnDrag(drag));
+                    Send<IEndDragHandler>(dragged, h => h.OnEndDrag(drag));
+                    break;
+                case "touch":
+                    string[] touch = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    EasyTouch.HostRaise((EasyTouch.EvtType)Enum.Parse(typeof(EasyTouch.EvtType), touch[0], true), new Gesture
+                    {
+                        position = new Vector2(Number(touch[1]), Number(touch[2])),
+                        touchCount = touch[0].Contains("2Fingers") || touch[0].Contains("Pinch") ? 2 : 1,
+                        deltaPinch = touch.Length > 3 ? Number(touch[3]) : 0,
+                    });
+                    break;
+                case "key":
+                    Input.HostPress((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
                     break;
                 case "type":
                     Need(words[1]).GetComponent<InputField>().text = words.Length > 2 ? words[2] : string.Empty;
@@ -74,10 +103,12 @@ namespace StandInPlayer
                     break;
                 case "found":
                 case "lost":
-                    EasyAR.ImageTargetBehaviour image = UnityEngine.Object.FindObjectsOfType<EasyAR.ImageTargetBehaviour>().FirstOrDefault();
+                    EasyAR.TargetAbstractBehaviour image = rest == "slam"
+                        ? UnityEngine.Object.FindObjectsOfType<ARSceneSlam>().FirstOrDefault()
+                        : (EasyAR.TargetAbstractBehaviour)UnityEngine.Object.FindObjectsOfType<EasyAR.ImageTargetBehaviour>().FirstOrDefault();
                     if (image == null)
                     {
-                        Console.WriteLine("没有识别图");
+                        Console.WriteLine(rest == "slam" ? "没有SLAM场景" : "没有识别图");
                         return true;
                     }
                     if (words[0] == "found")
@@ -89,13 +120,46 @@ namespace StandInPlayer
                         image.HostLost();
                     }
                     break;
+                case "link":
+                    UniWebView view = UnityEngine.Object.FindObjectsOfType<UniWebView>().FirstOrDefault();
+                    if (view == null)
+                    {
+                        Console.WriteLine("没有打开的网页");
+                        return true;
+                    }
+                    view.HostNavigate(rest);
+                    break;
+                case "recorded":
+                    foreach (EasyAR.RecorderBaseBehaviour recorder in UnityEngine.Object.FindObjectsOfType<EasyAR.RecorderBaseBehaviour>())
+                    {
+                        recorder.HostFinishRecord();
+                    }
+                    break;
                 default:
-                    Console.WriteLine("commands: call <path> <Method> [arg], type <path> <text>, wait <s>, show, camera <text>, found, lost, quit");
+                    Console.WriteLine("commands: call <path> <Method> [arg], tap <path>, drag <path> <dx> <dy>, touch <event> <x> <y> [pinch], key <KeyCode>, "
+                        + "type <path> <text>, wait <s>, show, camera <text>, found [slam], lost [slam], link <url>, recorded, quit");
                     return true;
             }
             EngineHost.RunFor(0.5f);
             Console.Write(Scene.Describe());
             return true;
+        }
+
+        /// <summary>Sends an event to the active and enabled components of go that handle it, as the EventSystem does.</summary>
+        static void Send<T>(GameObject go, Action<T> send)
+        {
+            foreach (T handler in go.GetComponents<T>())
+            {
+                if (!(handler is Behaviour b) || b.isActiveAndEnabled)
+                {
+                    send(handler);
+                }
+            }
+        }
+
+        static float Number(string text)
+        {
+            return float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         static GameObject Need(string path)
