@@ -103,21 +103,21 @@ namespace StandInPlayer
                     break;
                 case "found":
                 case "lost":
-                    EasyAR.TargetAbstractBehaviour image = rest == "slam"
+                    EasyAR.TargetAbstractBehaviour tracked = rest == "slam"
                         ? UnityEngine.Object.FindObjectsOfType<ARSceneSlam>().FirstOrDefault()
                         : (EasyAR.TargetAbstractBehaviour)UnityEngine.Object.FindObjectsOfType<EasyAR.ImageTargetBehaviour>().FirstOrDefault();
-                    if (image == null)
+                    if (tracked == null)
                     {
                         Console.WriteLine(rest == "slam" ? "没有SLAM场景" : "没有识别图");
                         return true;
                     }
                     if (words[0] == "found")
                     {
-                        image.HostFound();
+                        tracked.HostFound();
                     }
                     else
                     {
-                        image.HostLost();
+                        tracked.HostLost();
                     }
                     break;
                 case "link":
