@@ -26,8 +26,8 @@ public class BDBodySeg : MonoBehaviour
     public void Init(Action<bool> finished)
     {
         BDSegInitFinished = finished;
-        // Awake already starts one token request, so this is a second one. Both report to
-        // BDSegInitFinished once it is set.
+        // Awake already starts one token request, so this is a second one. The first to answer
+        // once BDSegInitFinished is set reports to it.
         StartCoroutine(GetAscessToken());
     }
     /// <summary>
@@ -46,14 +46,19 @@ public class BDBodySeg : MonoBehaviour
         {
            yield return www.Send();
             Debug.Log("12312312:" + www.isError);
+            bool inited = false;
             if (!www.isError)
             {
                 var dict = Json.Decode(www.downloadHandler.text) as Dictionary<string, object>;
-                ACToken = dict["access_token"].ToString();
+                inited = dict.ContainsKey("access_token");
+                if (inited)
+                    ACToken = dict["access_token"].ToString();
             }
             if(this.BDSegInitFinished!=null)
             {
-                this.BDSegInitFinished(!www.isError);
+                Action<bool> finished = this.BDSegInitFinished;
+                this.BDSegInitFinished = null;
+                finished(inited);
             }
         }
        
@@ -87,9 +92,12 @@ public class BDBodySeg : MonoBehaviour
         this.BDSegFinished = SegFinished;
         this.Tex_Source = texSource;
         string strimg = ImgToBase64String(filepath);
-        // An unreadable file ends the call here, and SegFinished is never invoked.
+        // An unreadable file ends the call here, and SegFinished gets null.
         if (string.IsNullOrEmpty(strimg))
+        {
+            SegFinished(null);
             return;
+        }
         HTTPRequest req = new HTTPRequest(new Uri("https://aip.baidubce.com/rest/2.0/image-classify/v1/body_seg"), BodySeg_Finished);
         req.MethodType = HTTPMethods.Post;
         req.SetHeader("Content-Type", "application/x-www-form-urlencoded");
@@ -106,11 +114,19 @@ public class BDBodySeg : MonoBehaviour
     /// <param name="resp"></param>
     void BodySeg_Finished(HTTPRequest req, HTTPResponse resp)
     {
-        // On a failed request the callback is never invoked.
+        // A failed request, or an answer with no labelmap (an error_code), gives the callback null.
         if (req.State == HTTPRequestStates.Finished && resp.IsSuccess)
         {
             var dict = Json.Decode(resp.DataAsText) as Dictionary<string, object>;
-            BodySegData_Handle(dict["labelmap"].ToString());
+            if (dict.ContainsKey("labelmap"))
+            {
+                BodySegData_Handle(dict["labelmap"].ToString());
+                return;
+            }
+        }
+        if (this.BDSegFinished != null)
+        {
+            this.BDSegFinished(null);
         }
     }
     void BodySegData_Handle(string labelmap)
@@ -218,6 +234,10 @@ public class BDBodySeg : MonoBehaviour
         RenderTexture.active = rt;
         newTex.ReadPixels(new Rect(0, 0, newTex.width, newTex.height), 0, 0);
         newTex.Apply();
+        RenderTexture.active = null;
+        rt.Release();
+        Destroy(rt);
+        Destroy(mat);
         return newTex;
     }
 }

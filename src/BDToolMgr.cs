@@ -44,6 +44,8 @@ public class BDToolMgr : MonoBehaviour
             if (!www.isError)
             {
                 Dictionary<string, object> data = Json.Decode(www.downloadHandler.text) as Dictionary<string, object>;
+                if (!data.ContainsKey("access_token"))
+                    yield break;
                 ACToken = data["access_token"].ToString();
                 UnityEngine.Debug.Log("init bd token sucess!");
             }
@@ -103,6 +105,15 @@ public class BDToolMgr : MonoBehaviour
 
     IEnumerator BeginBodySeq(string picBase64, Action<Texture2D, int, int> SegFinished)
     {
+        // The token is fetched here when the one at Start has not answered yet or failed.
+        if (string.IsNullOrEmpty(ACToken))
+            yield return StartCoroutine(GetAscessToken());
+        if (string.IsNullOrEmpty(ACToken))
+        {
+            Debug.LogError("BodySeg error3");
+            SegFinished(null, 0, 0);
+            yield break;
+        }
         WWWForm form = new WWWForm();
         form.AddField("access_token", ACToken);
         form.AddField("image", picBase64);
@@ -135,7 +146,7 @@ public class BDToolMgr : MonoBehaviour
     {
         try
         {
-            FileStream filestream = new FileStream(path, FileMode.Open, FileAccess.Read);
+            using FileStream filestream = new FileStream(path, FileMode.Open, FileAccess.Read);
             byte[] arr = new byte[filestream.Length];
             filestream.Read(arr, 0, (int)filestream.Length);
             string strbaser64 = Convert.ToBase64String(arr);

@@ -115,17 +115,26 @@ public class MyPicBd : MyPicPlayer
     {
         Debug.Log("BodySeg1");
         int bodySeqCount = 0;
-        List<Texture2D> bdList = new List<Texture2D>();
+        bool failed = false;
+        List<Texture2D> bdList = new List<Texture2D>(new Texture2D[texList.Count]);
         int totalTexCount = texList.Count;
         for (int i = 0; i < totalTexCount; i++)
         {
+            int index = i;
             System.Action<Texture2D, int, int> act1 = (Texture2D tex, int w, int h) =>
              {
                  Debug.LogFormat("bodyseq:{0};{1}", w, h);
-                 // A failed frame does not increase the count, so BeginBd is never reached after
-                 // any failure.
+                 // After a failed frame the others are dropped and BeginBd is never reached.
+                 if (failed)
+                 {
+                     if (tex != null)
+                         Destroy(tex);
+                     return;
+                 }
                  if (tex == null)
                  {
+                     failed = true;
+                     bdList.ForEach(t => { if (t != null) Destroy(t); });
                      GameManager.Instance.UIMgr.HideUI(UIFlag.UI_Loading);
                      GameManager.Instance.UIMgr.tipInfo().showTip("分离图片失败!");
                      return;
@@ -137,9 +146,8 @@ public class MyPicBd : MyPicPlayer
                  int progressBarVv = (int)(50 + (50 * perBodySeq));
                  GameManager.Instance.UIMgr.tipLoading().setProcessText("AI识别中:" + progressBarVv + "%");
 
-                 bdList.Add(tex);
-
-                 // Results may arrive in any order; bdList keeps them in the order they return.
+                 // Results may arrive in any order; bdList keeps them in the order they were sent.
+                 bdList[index] = tex;
                  if (totalTexCount == bodySeqCount)
                  {
                      GameManager.Instance.UIMgr.HideUI(UIFlag.UI_Loading);
@@ -152,7 +160,8 @@ public class MyPicBd : MyPicPlayer
                  }
              };
 
-            BDToolMgr.instance.BodySeg(texList[i], act1, tempW, tempY);
+            if (!failed)
+                BDToolMgr.instance.BodySeg(texList[i], act1, tempW, tempY);
 
             // The source frame is destroyed right after it is sent to segmentation.
             Destroy(texList[i]);

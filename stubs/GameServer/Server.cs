@@ -64,7 +64,7 @@ namespace GameServer
         readonly Dictionary<string, byte[]> uploads = new Dictionary<string, byte[]>();
         readonly HashSet<string> tokens = new HashSet<string>();
         readonly Dictionary<string, Func<Dictionary<string, string>, object>> api;
-        int nextUserId = 10001, uploadCount, appVersion = 1;
+        int nextUserId = 10001, uploadCount, appVersion = 1, bodySegDelay;
         string appUrl = "https://www.example.com/download";
 
         public int Port { get; }
@@ -132,6 +132,9 @@ namespace GameServer
         public void SetAppVersion(int version, string url) { lock (gate) { appVersion = version; appUrl = url; } }
 
         /// <summary>A copy of the account of that phone, or null.</summary>
+        /// <summary>The next body segmentation's answer leaves that many milliseconds late (answers out of order, as a network can give them).</summary>
+        public void DelayNextBodySeg(int ms) { lock (gate) bodySegDelay = ms; }
+
         public Account FindUser(string phone) { lock (gate) return ByPhone(phone)?.Copy(); }
 
         /// <summary>The bytes PUT to an upload's server file name, or null.</summary>
@@ -178,7 +181,9 @@ namespace GameServer
                 else if (api.TryGetValue(path, out var handler))
                 {
                     object answer;
-                    lock (gate) answer = handler(form);
+                    int delay = 0;
+                    lock (gate) { answer = handler(form); if (path.EndsWith("/body_seg")) (delay, bodySegDelay) = (bodySegDelay, 0); }
+                    Thread.Sleep(delay);
                     if (answer is Reply r) { status = r.Status; answer = r.Body; }
                     body = JsonSerializer.SerializeToUtf8Bytes(answer, answer.GetType(), Opts);
                 }

@@ -125,6 +125,13 @@ namespace Game.Tests
             scan.toggleGreen.isOn = true;
             Assert.True(UIShuiYin.instance.colorPanel.gameObject.activeSelf);
             Assert.Equal(Color.green, UIShuiYin.instance.colorPanel.color);
+
+            // The first frame's answer comes back last: the frames keep their order.
+            Server.DelayNextBodySeg(2000);
+            var shown = bd.frameTexs;
+            bd.On_ExtractFrame_FinishedBd(new System.Collections.Generic.List<Texture2D> { new Texture2D(4, 2), new Texture2D(2, 4) }, 4, 2);
+            Until(() => bd.frameTexs != shown, "segmented frames shown again");
+            Assert.Equal(new[] { 4, 2 }, bd.frameTexs.Select(t => t.width));
         }
 
         [Fact]

@@ -152,6 +152,12 @@ public class PartsTests : AppTest
         seg.BodySeg(path, photo, t => result = t);
         Until(() => result != null, "segmented picture");
         Assert.Equal((8, 6), (result.width, result.height));
+
+        // The service refuses a file that is no picture: the callback hears of it.
+        File.WriteAllText(path, "不是图片");
+        bool failed = false;
+        seg.BodySeg(path, photo, t => failed = t == null);
+        Until(() => failed, "failure reported");
     }
 
     [Fact]
