@@ -185,7 +185,7 @@ public class AppDefine
     {
         get
         {
-            DateTime time = new DateTime(1970, 1, 1, 8, 0, 0);
+            DateTime time = new DateTime(1970, 1, 1, 0, 0, 0);
             var span = DateTime.UtcNow - time;
             // Convert.ToUInt32 rounds to the nearest second and throws OverflowException once the
             // span no longer fits in a uint.
