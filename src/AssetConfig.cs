@@ -128,6 +128,7 @@ public class AssetConfig
                 // Overwrites at the old offset; if the new strings are longer than the old ones
                 // they overrun the next record.
                 position = node.Value.BeginPos;
+                node.Value = info;
             }
         }
         else
