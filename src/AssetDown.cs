@@ -18,8 +18,8 @@ public class AssetDown
     /// <summary>
     /// Downloads when the local file is missing or its MD5 differs, or whenever getBytes is true,
     /// even if the local copy matches. The comparison is ordinal, so letter case in the stored MD5
-    /// matters. On a download error the problem is only logged: nothing is saved and mBytes keeps
-    /// its earlier value.
+    /// matters. On a download error the problem is only logged and nothing is saved; if getBytes is
+    /// true, mBytes becomes null.
     /// </summary>
     public IEnumerator Load(AssetInfo assetInfo, bool getBytes)
     {
@@ -50,6 +50,10 @@ public class AssetDown
                 if (!String.IsNullOrEmpty(www.error))
                 {
                     Debug.Log(String.Format("{0}:{1}", netPath, www.error));
+                    if (getBytes)
+                    {
+                        mBytes = null;
+                    }
                 }
                 else
                 {
