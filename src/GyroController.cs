@@ -8,6 +8,7 @@ public class GyroController : MonoBehaviour
     public bool invert = false;
     public static GyroController inst = null;
     void Awake(){
+        inst = this;
         fullCam.SetActive(false);
     }
     /// <summary>
