@@ -108,6 +108,7 @@ public class SequenceFrame_Supervise : MonoBehaviour
     /// </summary>
     public void Frame_Pause()
     {
+        CancelInvoke("Frame_Play");
         GoPlay = false;
     }
     /// <summary>
@@ -115,6 +116,7 @@ public class SequenceFrame_Supervise : MonoBehaviour
     /// </summary>
     public void Frame_Stop()
     {
+        CancelInvoke("Frame_Play");
         GoPlay = false;
         Index = StartIndex;
     }
