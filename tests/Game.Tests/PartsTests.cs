@@ -95,6 +95,7 @@ public class PartsTests : AppTest
         var collect = ProductLocalSaveTime.EType.collect;
         ProductLocalSaveTime.SaveTime(collect, 7);
         Assert.InRange((int)AppDefine.TimeNowStamp - ProductLocalSaveTime.GetTime(collect, 7), 0, 2);
+        Assert.InRange(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - ProductLocalSaveTime.GetTime(collect, 7), -1, 2);
         ProductLocalSaveTime.CancelSave(collect, 7);
         Assert.Equal(0, ProductLocalSaveTime.GetTime(collect, 7));
     }
@@ -118,6 +119,8 @@ public class PartsTests : AppTest
         Run(down.Load(info, true));
         Assert.Equal(served, File.ReadAllBytes(local));
         Assert.Equal(served, down.GetBytes());
+        Run(down.Load(new AssetInfo { FileName = "none.png" }, true));
+        Assert.Null(down.GetBytes());
 
         AssetConfig config = GameManager.Instance.ClientConfig;
         string md5File = AppDefine.ResDir + AppDefine.MD5File, other = new string('a', 32);
@@ -126,6 +129,7 @@ public class PartsTests : AppTest
         long size = new FileInfo(md5File).Length;
         config.Save(new AssetCheckInfo("p3.png", Utility.Util.md5file(local)));
         Assert.Equal(size, new FileInfo(md5File).Length);
+        Assert.Equal(info.MD5, config.GetAssetCheckInfo("p3.png").MD5);
         var read = new AssetConfig();
         read.Init(md5File);
         read.LoadConfig();
@@ -203,6 +207,10 @@ public class PartsTests : AppTest
         AutoRotate.deleteAutoRotate(go);
         EngineHost.Step();
         Assert.Empty(go.GetComponents<AutoRotate>());
+        Child("frames").GetComponent<SequenceFrameDemo>().StartPlay();
+        Child("frames").GetComponent<SequenceFrame_Supervise>().Frame_Stop();
+        EngineHost.RunFor(0.2f);
+        Assert.Same(frames[2], Child("frames").GetComponent<SequenceFrame_Supervise>()._MRenderer.materials[0].mainTexture);
     }
 
     [Fact]
@@ -248,7 +256,6 @@ public class PartsTests : AppTest
         Assert.True(anim.IsPlaying("idle"));
 
         var gyroCam = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("GyroCam"));
-        GyroController.inst = gyroCam.GetComponentInChildren<GyroController>();
         var player = new GameObject("GyroPlayer").AddComponent<GyroPlayer>();
         var model = new GameObject("model");
         new GameObject("part").transform.SetParent(model.transform, false);
