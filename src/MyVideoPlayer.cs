@@ -27,6 +27,7 @@ public class MyVideoPlayer : MonoBehaviour {
     public bool _IsTracked = false;
 
     GameConfigInfo.ProductInfo mVideoInfo;
+    System.EventHandler mVideoReady;
 
 	public virtual void Awake(){
 		vp = GetComponentInChildren<VideoPlayerBehaviour>();
@@ -106,8 +107,9 @@ public class MyVideoPlayer : MonoBehaviour {
         mVideoInfo=videoInfo;
 		Debug.Log ("player: play");
         vp.Open();
-        // A handler is added on every call, so each play adds another subscriber.
-        vp.VideoReadyEvent += (object sender, System.EventArgs e) => {
+        // The handler of an earlier call is removed, so each ready event runs one handler.
+        vp.VideoReadyEvent -= mVideoReady;
+        mVideoReady = (object sender, System.EventArgs e) => {
 			// Width and height are swapped here and swapped back by the order of arguments to
 			// setScale, so the net result is setScale(width, height).
 			int videoH = mVideoInfo.Width;
@@ -127,6 +129,7 @@ public class MyVideoPlayer : MonoBehaviour {
             setScale(videoH, videoW);
             return;
         };
+        vp.VideoReadyEvent += mVideoReady;
         // Scales right away from the catalogue size, then again once the real video size is known.
         setScale(mVideoInfo.Width, mVideoInfo.Height);
     }
