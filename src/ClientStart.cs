@@ -418,6 +418,7 @@ public class ClientStart : MonoBehaviour
                         string url = req.ackData.signUrl;
                         var uriBuilder = new Uri(url);
                         client.PutObject(uriBuilder, fs);
+                        Debug.LogFormat("Put object by signatrue succeeded. {0} ", filePath);
                         onUploaded(req.ackData.serverFileName);
                     }
                 }
@@ -426,8 +427,6 @@ public class ClientStart : MonoBehaviour
                     Debug.LogErrorFormat("Failed with error code: {0}; Error info: {1}. \nRequestID:{2}\tHostID:{3}",
                         ex.ErrorCode, ex.Message, ex.RequestId, ex.HostId);
                 }
-
-                Debug.LogFormat("Put object by signatrue succeeded. {0} ", filePath);
             }
             else
             {
