@@ -155,6 +155,7 @@ public class DataManager
             ackData = new PlayerDataAck();
             IsLogin = false;
             collectList.Clear();
+            customList.Clear();
         }
 
         public List<UInt32> GetCollectList()
