@@ -227,7 +227,7 @@ public class ResManager : MonoBehaviour
             {
                 if( assetType == AssetType.Video || assetType == AssetType.Prefab)
                 {
-                    if (m_DownLoadProcess != null)
+                    if (m_DownLoadProcess != null || StopAllLoad)
                     {
                         var p = www.progress;
                         if (StopAllLoad)
