@@ -19,11 +19,11 @@ public class MyRecording : MonoBehaviour
         }
         if (Application.platform == RuntimePlatform.Android)
         {
-            // Makes sure the Android movies folder exists before any recording.
-            DirectoryInfo dir = new DirectoryInfo("/sdcard/Movies/");
+            // Makes sure the Android camera folder exists before any recording.
+            DirectoryInfo dir = new DirectoryInfo("/sdcard/DCIM/Camera/");
             if (!dir.Exists)
             {
-                Directory.CreateDirectory("/sdcard/Movies/");
+                Directory.CreateDirectory("/sdcard/DCIM/Camera/");
             }
         }
     }
