@@ -98,16 +98,22 @@ public class AssetConfig
         {
             m_linkedListInfo.Clear();
             XQFileStream fs = new XQFileStream(m_strFilePath, true);//二进制读取
-            // File layout: a ushort record count followed by name/MD5 string pairs, so at most
-            // 65535 entries.
-            ushort count = fs.ReadUShort();//首位是资源长度
-            for (int i = 0; i < count; i++)
+            try
             {
-                AssetCheckInfo info = new AssetCheckInfo();
-                info.Load(fs);
-                m_linkedListInfo.AddLast(info);
+                // File layout: a ushort record count followed by name/MD5 string pairs, so at most
+                // 65535 entries.
+                ushort count = fs.ReadUShort();//首位是资源长度
+                for (int i = 0; i < count; i++)
+                {
+                    AssetCheckInfo info = new AssetCheckInfo();
+                    info.Load(fs);
+                    m_linkedListInfo.AddLast(info);
+                }
             }
-            fs.Close();
+            finally
+            {
+                fs.Close();
+            }
         }
     }
 

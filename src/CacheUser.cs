@@ -160,14 +160,20 @@ public class CacheConfig
         if (File.Exists(mPath))
         {
             XQFileStream fs = new XQFileStream(mPath, true);
-            int userCount = fs.ReadInt();
-            for (int i = 0; i < userCount; i++)
+            try
             {
-                CacheUser user = new CacheUser();
-                user.Load(fs);
-                mListUser.Add(user);
+                int userCount = fs.ReadInt();
+                for (int i = 0; i < userCount; i++)
+                {
+                    CacheUser user = new CacheUser();
+                    user.Load(fs);
+                    mListUser.Add(user);
+                }
             }
-            fs.Close();
+            finally
+            {
+                fs.Close();
+            }
         }
     }
 
