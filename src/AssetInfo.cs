@@ -54,14 +54,14 @@ public class AssetInfo
     }
 
     /// <summary>
-    /// Only the last dot counts: "a.tar.gz" gives "a.tar". A dot in a folder name also counts, so
-    /// "dir.v/file" gives "dir".
+    /// Only the last dot counts: "a.tar.gz" gives "a.tar". A dot in a folder name does not, so
+    /// "dir.v/file" stays "dir.v/file".
     /// </summary>
     public string GetFileNameNoExtension()
     {
         string name = FileName;
         int index = FileName.LastIndexOf('.');
-        if (index != -1)
+        if (index > FileName.LastIndexOf('/'))
         {
             name = FileName.Substring(0, index);
         }
