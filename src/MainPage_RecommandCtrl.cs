@@ -155,7 +155,16 @@ public class MainPage_RecommandCtrl : MonoBehaviour
             m_RawImage.texture = mDicTex[info.PreviewTex];
             return;
         }
-        GameManager.Instance.ResMgr.LoadTexture(mAssetlInfo, OnLoadEnd);
+        // A load that ends after the page has changed is dropped, so its preview is neither shown
+        // nor kept under the next page's file name.
+        AssetInfo loadInfo = mAssetlInfo;
+        GameManager.Instance.ResMgr.LoadTexture(mAssetlInfo, (AssetBundleInfo abInfo) =>
+        {
+            if (loadInfo == mAssetlInfo)
+            {
+                OnLoadEnd(abInfo);
+            }
+        });
     }
 
     void OnLoadEnd(AssetBundleInfo abInfo)

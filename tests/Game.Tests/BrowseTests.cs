@@ -114,6 +114,18 @@ public class BrowseTests : AppTest
     }
 
     [Fact]
+    public void CarouselDotTappedWhileNextPreviewLoadsKeepsTheTappedPagesPreview()
+    {
+        Boot();
+        Settle();
+        Texture first = Get<RawImage>(Carousel + "/m_RawImage").texture;
+        Until(() => Get<Image>(Carousel + "/points/p1").color.a == 1f, "next page, its preview loading");
+        Get<MainPage_RecommandCtrl>(Carousel).OnClickPoint(0);
+        Settle();
+        Assert.Same(first, Get<RawImage>(Carousel + "/m_RawImage").texture);
+    }
+
+    [Fact]
     public void FindTabShowsRandomListedCardAndAnimatesToNext()
     {
         Boot();
