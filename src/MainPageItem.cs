@@ -42,7 +42,15 @@ public class MainPageItem : UICacheItemBase
 
             mAssetlInfo = new AssetInfo();
             mAssetlInfo.FileName = info.PreviewTex;
-            GameManager.Instance.ResMgr.LoadTexture(mAssetlInfo, OnLoadEnd);
+            // A load that ends after the item was hidden or bound to another product is dropped.
+            AssetInfo loadInfo = mAssetlInfo;
+            GameManager.Instance.ResMgr.LoadTexture(mAssetlInfo, (AssetBundleInfo abInfo) =>
+            {
+                if (loadInfo == mAssetlInfo)
+                {
+                    OnLoadEnd(abInfo);
+                }
+            });
         }
     }
 

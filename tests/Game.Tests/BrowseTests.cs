@@ -126,6 +126,19 @@ public class BrowseTests : AppTest
     }
 
     [Fact]
+    public void HomeItemsHiddenWhileTheirPreviewsLoadShowThemOnlyWhenShownAgain()
+    {
+        Boot();
+        Get<Toggle>(Menu + "m_mainTop/m_mainPageToggle2").isOn = true;
+        Settle();
+        var items = Go(Menu + "m_MainPageCtrl/m_ItemList").GetComponentsInChildren<MainPageItem>(true);
+        Assert.All(items, i => Assert.False(i.m_RawBg.gameObject.activeSelf));
+        Get<Toggle>(Menu + "m_mainTop/m_mainPageToggle1").isOn = true;
+        Settle();
+        Assert.All(items, i => Assert.True(i.m_RawBg.gameObject.activeSelf && i.m_RawBg.texture != null));
+    }
+
+    [Fact]
     public void FindTabShowsRandomListedCardAndAnimatesToNext()
     {
         Boot();
