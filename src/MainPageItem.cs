@@ -68,6 +68,7 @@ public class MainPageItem : UICacheItemBase
     }
     public void RefreshItem()
     {
+        ReleaseRes();
         _Init(mProductInfo);
     }
     public void HideItem()

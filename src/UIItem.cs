@@ -110,6 +110,7 @@ public class UIItem : LoopScrollItem
 
     public override void RefreshItem()
     {
+        ReleaseRes();
         _Init(mProductInfo);
     }
 

@@ -139,6 +139,22 @@ public class BrowseTests : AppTest
     }
 
     [Fact]
+    public void CategoryListRefreshedThenLeftReleasesItsPreviews()
+    {
+        Boot();
+        Get<MainPageCtrl>(Menu + "m_MainPageCtrl").OnClickTX();
+        Settle();
+        List().OnClickDelBtn();
+        Settle();
+        Texture shown = ((UIItem)List().m_ItemListCtrl.m_Rect.Cells[0]).m_RawBg.texture;
+        Assert.True(shown != null, "preview shown after the refresh");
+        List().OnClickBack();
+        Get<MainPageCtrl>(Menu + "m_MainPageCtrl").OnClickZW();
+        Settle();
+        Assert.True(shown == null, "preview released with its list");
+    }
+
+    [Fact]
     public void FindTabShowsRandomListedCardAndAnimatesToNext()
     {
         Boot();
