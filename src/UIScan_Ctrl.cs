@@ -811,7 +811,7 @@ public class UIScan_Ctrl : UIWindowBase
     public void onClickFullScreenBack()
     {
         //全景模式
-        if (GyroController.inst.IsFullCam())
+        if (GyroController.inst != null && GyroController.inst.IsFullCam())
         {
             toggleFullScreenDir.gameObject.SetActive(false);
             mBtnFullCam.gameObject.SetActive(true);
@@ -824,13 +824,13 @@ public class UIScan_Ctrl : UIWindowBase
         instance.isOpenInitFullScreen = true;
         ShowBtnPanel(true);
         mFullscreenBackBtn.SetActive(false);
-        // Any case that is not a video goes to the model player. If mLoadTarget or its player is
-        // missing there, this branch dereferences null.
+        // Any case that is not a video goes to the model player. With no player (a failed download
+        // or a missing prefab) nothing is shown.
         if (mProductInfo.FileType != 0 && mLoadTarget != null && mLoadTarget.mVideoPlayer != null)
         {
             mLoadTarget.mVideoPlayer.show();
         }
-        else
+        else if (mLoadTarget != null && mLoadTarget.mModelPlayer != null)
         {
             mLoadTarget.mModelPlayer.DelayShow();
         }
@@ -847,9 +847,12 @@ public class UIScan_Ctrl : UIWindowBase
     {
         if (mProductInfo.FileType > 0)
         {
-            mLoadTarget.mVideoPlayer.fullScreen();
+            if (mLoadTarget.mVideoPlayer != null)
+            {
+                mLoadTarget.mVideoPlayer.fullScreen();
+            }
         }
-        else
+        else if (mLoadTarget.mModelPlayer != null)
         {
             mLoadTarget.mModelPlayer.fullScreen();
         }
