@@ -401,6 +401,7 @@ public class RecordLocalPanel : MonoBehaviour
         // The frame count makes each capture's file name differ within a session.
         takePhotoPath = UnityEngine.Application.persistentDataPath + "/record" + Time.frameCount + ".png";
         byte[] bytes = screenShot.EncodeToPNG();
+        Destroy(screenShot);
         File.WriteAllBytes(takePhotoPath, bytes);
         panelType = EPanelType.confirmRecord;
         UpdatePanelType();
