@@ -144,7 +144,9 @@ public class FindDetailPanel : MonoBehaviour
         }
 
         // Both branches change mHasCollect only when the server reports no error, so the button
-        // never shows a state the server refused.
+        // never shows a state the server refused; a reply that comes after the card moved on to
+        // another product changes only the product it was sent for.
+        GameConfigInfo.ProductInfo product = mProductInfo;
         if (mHasCollect)
         {
             ActionCollect req = new ActionCollect();
@@ -156,9 +158,10 @@ public class FindDetailPanel : MonoBehaviour
                 if (string.IsNullOrEmpty(req.ackData.error))
                 {
                     GameManager.Instance.DataMgr.userData.SetData(req.ackData.userData);
-                    mHasCollect = false;
+                    if (product == mProductInfo)
+                        mHasCollect = false;
                     GameManager.Instance.UIMgr.tipInfo().showTip("取消收藏成功！");
-                    ProductLocalSaveTime.CancelSave(ProductLocalSaveTime.EType.collect, mProductInfo.ID);
+                    ProductLocalSaveTime.CancelSave(ProductLocalSaveTime.EType.collect, product.ID);
                 }
                 else
                 {
@@ -179,9 +182,10 @@ public class FindDetailPanel : MonoBehaviour
                 if (string.IsNullOrEmpty(req.ackData.error))
                 {
                     GameManager.Instance.DataMgr.userData.SetData(req.ackData.userData);
-                    mHasCollect = true;
+                    if (product == mProductInfo)
+                        mHasCollect = true;
                     GameManager.Instance.UIMgr.tipInfo().showTip("收藏成功！");
-                    ProductLocalSaveTime.SaveTime(ProductLocalSaveTime.EType.collect, mProductInfo.ID);
+                    ProductLocalSaveTime.SaveTime(ProductLocalSaveTime.EType.collect, product.ID);
                 }
                 else
                 {

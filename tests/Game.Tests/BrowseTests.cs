@@ -178,6 +178,17 @@ public class BrowseTests : AppTest
         EngineHost.RunFor(0.4f);
         Assert.True(back.activeSelf && !front.activeSelf);
         Assert.Equal(next, Title(back));
+
+        // A favourite answered after the card moved on to the next product stays with its own product.
+        LogIn();
+        var card = back.GetComponent<FindDetailPanel>();
+        card.OnRefreshWnd(GameManager.Instance.DataMgr.Config.GetProduct(1));
+        card.OnClickCollect();
+        card.OnRefreshWnd(GameManager.Instance.DataMgr.Config.GetProduct(3));
+        Settle();
+        Assert.Equal(new uint[] { 2, 5, 1 }, Server.FindUser(Phone).Collect);
+        Assert.Equal("收藏", back.transform.Find("m_TextCollect").GetComponent<Text>().text);
+        Assert.Equal((true, false), (ProductLocalSaveTime.GetTime(ProductLocalSaveTime.EType.collect, 1) > 0, ProductLocalSaveTime.GetTime(ProductLocalSaveTime.EType.collect, 3) > 0));
     }
 
     [Fact]
