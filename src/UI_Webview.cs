@@ -35,8 +35,8 @@ public class UI_Webview : UIWindowBase
         uniWebView.OnMessageReceived += delegate (UniWebView webView, UniWebViewMessage message) {
             if(message.Scheme=="tenvideo2" || message.Scheme=="tbopen")
             {
-                // Only message.Path is passed on, so the scheme prefix is removed before opening.
-                Application.OpenURL(message.Path);
+                // The whole link, scheme included, is passed on, so the system opens the app of that scheme.
+                Application.OpenURL(message.RawMessage);
             }
         };
         uniWebView.Load(url, false);

@@ -212,7 +212,7 @@ namespace Game.Tests
             Assert.True(view.Shown);
             view.HostNavigate("tbopen://item.taobao.example/1");
             view.HostNavigate("https://www.example.com/next");
-            Assert.Equal(new[] { "item.taobao.example/1" }, EngineHost.OpenedUrls);
+            Assert.Equal(new[] { "tbopen://item.taobao.example/1" }, EngineHost.OpenedUrls);
             Assert.Equal("https://www.example.com/next", view.Url);
             web.onClickBack();
             EngineHost.RunFor(0.1f);
