@@ -81,10 +81,9 @@ public class UI_SharePic : UIWindowBase
         this.screenShotPath = path;
         Debug.Log("filename:" + screenShotPath);
         ScanUICam.s_scanCam.gameObject.SetActive(true);
-        using (FileStream file = File.Open(this.screenShotPath, FileMode.Create))
-        {
-            file.BeginWrite(bin, 0, bin.Length, new AsyncCallback(endWriter), file);
-        }
+        // endWriter completes the write and closes the stream.
+        FileStream file = File.Open(this.screenShotPath, FileMode.Create);
+        file.BeginWrite(bin, 0, bin.Length, new AsyncCallback(endWriter), file);
         Debug.Log(String.Format("截屏了一张图片: {0}", screenShotPath));
 
 

@@ -255,6 +255,11 @@ namespace Game.Tests
             var share = Open<UI_SharePic>(UIFlag.UI_SharePic);
             share.onClickSavePic();
             Assert.Contains(Directory.GetFiles(Application.persistentDataPath, "*.png"), f => Path.GetFileName(f) != "share.png");
+            foreach (string jpg in new[] { Persistent("a.jpg"), Persistent("b.jpg") }) // a save to a path writes it, then the next one
+            {
+                share.savePic(jpg);
+                Until(() => { try { return File.ReadAllBytes(jpg).Length > 0; } catch (IOException) { return false; } }, jpg + " written and closed");
+            }
             share.onClickShare(2);
             Assert.Equal((PlatformType.WeChatMoments, Persistent("share.png")), (ShareSDK.Shared.Last().Key, (string)ShareSDK.Shared.Last().Value.Params["imagePath"]));
             Until(() => Tips().Contains("分享成功！") && Requests("/usept") == 1, "shared and charged");
