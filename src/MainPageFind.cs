@@ -67,6 +67,7 @@ public class MainPageFind : MonoBehaviour, IPage
             var tempPanel = panel1;
             panel1 = panel2;
             panel2 = tempPanel;
+            _curProductInfo = _nextProductInfo;
             CreateNextProduct();
 
             panel1.UpdatePos(_initPos1, _initScale);
