@@ -153,12 +153,12 @@ public class UI_MainMenuCtrl : UIWindowBase {
         }
         else if (toggle == m_UserToggle)
         {
-            // The user tab leaves mTitle showing the previous tab's text.
             m_mainTop.gameObject.SetActive(true);
             m_UserCtrl.Show(refresh);
             m_FilterCtrl.Hide();
             m_MainPageCtrl.Hide();
             m_MainPageFind.Hide();
+            mTitle.text = "个人中心";
         }
     }
 
