@@ -273,12 +273,14 @@ public class FindDetailPanel : MonoBehaviour
                 }
             }
 
-            // The view count shows 0 until the server answers.
+            // The view count shows 0 until the server answers; an answer for an earlier product is
+            // dropped.
             m_TextScan.text = "浏览（0）";
             ActionGetScan actionGetScan = new ActionGetScan();
             actionGetScan.sendProductId = mProductInfo.ID.ToString();
             NetHttp.Instance.Send(actionGetScan, (ActionBase action) => {
-                m_TextScan.text = string.Format("浏览（{0}）", actionGetScan.ackData.count);
+                if (mProductInfo != null && actionGetScan.sendProductId == mProductInfo.ID.ToString())
+                    m_TextScan.text = string.Format("浏览（{0}）", actionGetScan.ackData.count);
             });
 
             mHasCache = HasCache();
