@@ -175,7 +175,9 @@ public class UIFindDetail_Ctrl: UIWindowBase
         else
         {
             // mHasCollect picks remove or add; the two requests differ only in sendAdd. State
-            // flips only on an empty error, and the text is refreshed either way.
+            // flips only on an empty error and while the page still shows the product the request
+            // was sent for, and the text is refreshed either way.
+            var product = mProductInfo;
             if (mHasCollect)
             {
                 var req = new ActionCollect();
@@ -187,10 +189,11 @@ public class UIFindDetail_Ctrl: UIWindowBase
                     if (string.IsNullOrEmpty(req.ackData.error))
                     {
                         GameManager.Instance.DataMgr.userData.SetData(req.ackData.userData);
-                        mHasCollect = false;
+                        if (product == mProductInfo)
+                            mHasCollect = false;
                         GameManager.Instance.UIMgr.tipInfo().showTip("取消收藏成功！");
                         // Keeps the local save time in step with the server's favourite list.
-                        ProductLocalSaveTime.CancelSave(ProductLocalSaveTime.EType.collect, mProductInfo.ID);
+                        ProductLocalSaveTime.CancelSave(ProductLocalSaveTime.EType.collect, product.ID);
                     }
                     else
                     {
@@ -209,10 +212,11 @@ public class UIFindDetail_Ctrl: UIWindowBase
                 {
                     if (string.IsNullOrEmpty(req.ackData.error))
                     {
-                        mHasCollect = true;
+                        if (product == mProductInfo)
+                            mHasCollect = true;
                         GameManager.Instance.DataMgr.userData.SetData(req.ackData.userData);
                         GameManager.Instance.UIMgr.tipInfo().showTip("收藏成功！");
-                        ProductLocalSaveTime.SaveTime(ProductLocalSaveTime.EType.collect,mProductInfo.ID);
+                        ProductLocalSaveTime.SaveTime(ProductLocalSaveTime.EType.collect,product.ID);
                     }
                     else
                     {
@@ -246,6 +250,11 @@ public class UIFindDetail_Ctrl: UIWindowBase
         mProductInfo = Data as GameConfigInfo.ProductInfo;
         if (mProductInfo != null)
         {
+            // A refresh while shown releases the preview loaded at the last show or refresh.
+            if (mAssetlInfo != null)
+            {
+                GameManager.Instance.ResMgr.UnloadAssetBundle(mAssetlInfo);
+            }
             mAssetlInfo = new AssetInfo();
             mAssetlInfo.FileName = mProductInfo.PreviewTex;
             GameManager.Instance.ResMgr.LoadTexture(mAssetlInfo, OnLoadEnd);
@@ -271,14 +280,16 @@ public class UIFindDetail_Ctrl: UIWindowBase
                 mHasCollect = true;
                 SetCollectText();
             }
-            // Placeholder count of 0 until the ActionGetScan reply replaces it.
+            // Placeholder count of 0 until the ActionGetScan reply replaces it; a reply for an
+            // earlier product is dropped.
             m_TextScan.text = "浏览（0）";
 
             var action = new ActionGetScan();
             action.sendProductId = mProductInfo.ID.ToString();
             NetHttp.Instance.Send(action, (act) =>
             {
-                m_TextScan.text = string.Format("浏览（{0}）",action.ackData.count);
+                if (mProductInfo != null && action.sendProductId == mProductInfo.ID.ToString())
+                    m_TextScan.text = string.Format("浏览（{0}）",action.ackData.count);
             });
 
             // Cached means the product's own file (GetFileName, not PreviewTex) exists locally.
