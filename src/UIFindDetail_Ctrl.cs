@@ -257,7 +257,15 @@ public class UIFindDetail_Ctrl: UIWindowBase
             }
             mAssetlInfo = new AssetInfo();
             mAssetlInfo.FileName = mProductInfo.PreviewTex;
-            GameManager.Instance.ResMgr.LoadTexture(mAssetlInfo, OnLoadEnd);
+            // A load that ends after the page was hidden or shows another product is dropped.
+            AssetInfo loadInfo = mAssetlInfo;
+            GameManager.Instance.ResMgr.LoadTexture(mAssetlInfo, (AssetBundleInfo abInfo) =>
+            {
+                if (loadInfo == mAssetlInfo)
+                {
+                    OnLoadEnd(abInfo);
+                }
+            });
 
             m_TextTitle.text = mProductInfo.Title;
 
