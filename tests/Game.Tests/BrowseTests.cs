@@ -1,4 +1,4 @@
-// Browsing jobs 3 to 8 of JOBS.md (home, find, category, detail, search, my lists) and the rules they rest on.
+// Browsing (home, find, category, detail, search, my lists) and the rules they rest on.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Jobs 19 to 22 of JOBS.md: local creation and upload, QR/text scan, web view, tips and sounds; and the rules they rest on.
+// Local creation and upload, QR/text scan, web view, tips and sounds; and the rules they rest on.
 using System.IO;
 using System.Linq;
 using StandInPlayer;

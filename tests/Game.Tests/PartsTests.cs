@@ -1,4 +1,4 @@
-// Job 23: the other screens and parts, each called as its users would (a prefab or scene holding it, a script calling it).
+// The other screens and parts, each called as its users would (a prefab or scene holding it, a script calling it).
 using System;
 using System.Collections;
 using System.IO;

@@ -1,4 +1,4 @@
-// Jobs 14-18: the scan view plays a product, tracks it, takes the controls, captures, shares and records.
+// The scan view plays a product, tracks it, takes the controls, captures, shares and records.
 using System.IO;
 using System.Linq;
 using System.Net;
