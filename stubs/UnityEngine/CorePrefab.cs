@@ -1,6 +1,6 @@
-// Stand-in for Unity's prefab assets: builds a GameObject hierarchy from prefab JSON (name, active,
-// components by type name with their fields, children) and fills the fields a prefab leaves out with placeholders standing in for the
-// missing art.
+// Stand-in for Unity's prefab assets: builds a GameObject hierarchy from prefab JSON (name, active, components
+// by type name with their fields, children) and fills the fields a prefab leaves out with placeholders standing
+// in for the missing art.
 using System;
 using System.Collections;
 using System.Collections.Generic;
