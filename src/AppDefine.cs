@@ -189,8 +189,7 @@ public class AppDefine
             var span = DateTime.UtcNow - time;
             // Convert.ToUInt32 rounds to the nearest second and throws OverflowException once the
             // span no longer fits in a uint.
-            var ret = Convert.ToUInt32(span.TotalSeconds);
-            return ret;
+            return Convert.ToUInt32(span.TotalSeconds);
         }
     }
 

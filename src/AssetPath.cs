@@ -10,13 +10,11 @@ public class AssetPath : IAssetPath
 
     public string GetLocalPath(AssetInfo assetInfo)
     {
-        string path = CombineInDir(AppDefine.ResDir, assetInfo.FileName);
-        return path;
+        return CombineInDir(AppDefine.ResDir, assetInfo.FileName);
     }
     public string GetTempPath(AssetInfo assetInfo)
     {
-        string path = CombineInDir(AppDefine.TempDir, assetInfo.FileName);
-        return path;
+        return CombineInDir(AppDefine.TempDir, assetInfo.FileName);
     }
 
     /// <summary>
@@ -42,8 +40,7 @@ public class AssetPath : IAssetPath
 
     public string GetLocalWWWPath(AssetInfo assetInfo)
     {
-        string path = "file://" + GetLocalPath(assetInfo);
-        return path;
+        return "file://" + GetLocalPath(assetInfo);
     }
 
     /// <summary>

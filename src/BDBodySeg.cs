@@ -137,24 +137,24 @@ public class BDBodySeg : MonoBehaviour
         // Without this resize, the service's mask could have a different pixel count from the
         // photo, and the index-by-index merge would misalign.
         tex_Segged = ReSetTextureSize(tex_Segged, width, height);
-        Color[] pixels1 = tex_Segged.GetPixels();
-        Color[] pixels2 = Tex_Source.GetPixels();
+        Color[] maskPixels = tex_Segged.GetPixels();
+        Color[] sourcePixels = Tex_Source.GetPixels();
         // The mask was resized to the source's width and height, so the same index is the same
         // pixel in both arrays. A non-black label keeps the photo's pixel, and black becomes fully
         // transparent.
-        for (int i = 0; i < pixels1.Length; i++)
+        for (int i = 0; i < maskPixels.Length; i++)
         {
-            if (pixels1[i] != Color.black)
+            if (maskPixels[i] != Color.black)
             {
-                pixels1[i] = pixels2[i];
+                maskPixels[i] = sourcePixels[i];
             }
             else
             {
-                pixels1[i] = Color.clear;
+                maskPixels[i] = Color.clear;
             }
         }
         Texture2D tex_last = new Texture2D(width, height);
-        tex_last.SetPixels(pixels1);
+        tex_last.SetPixels(maskPixels);
         tex_last.Apply();
         Resources.UnloadUnusedAssets();
         if (this.BDSegFinished != null)
@@ -175,8 +175,7 @@ public class BDBodySeg : MonoBehaviour
             {
                 byte[] buffer = new byte[fs.Length];
                 fs.Read(buffer, 0, (int)fs.Length);
-                string recordBase64String =Convert.ToBase64String(buffer);
-                return recordBase64String;
+                return Convert.ToBase64String(buffer);
             }
         }
         catch (Exception e)
@@ -192,8 +191,7 @@ public class BDBodySeg : MonoBehaviour
     /// <returns></returns>
     Texture2D Base64StringToImg(string recordBase64String)
     {
-        string imgStr = recordBase64String;
-        byte[] bts = Convert.FromBase64String(imgStr);
+        byte[] bts = Convert.FromBase64String(recordBase64String);
         // The 2000×2000 size is a placeholder; LoadImage resizes the texture to the decoded image.
         Texture2D newTexture = new Texture2D(2000,2000);
         newTexture.LoadImage(bts);

@@ -149,9 +149,7 @@ public class BDToolMgr : MonoBehaviour
             using FileStream filestream = new FileStream(path, FileMode.Open, FileAccess.Read);
             byte[] arr = new byte[filestream.Length];
             filestream.Read(arr, 0, (int)filestream.Length);
-            string strbaser64 = Convert.ToBase64String(arr);
-
-            return strbaser64;
+            return Convert.ToBase64String(arr);
         }
         catch (Exception ex)
         {
@@ -162,17 +160,16 @@ public class BDToolMgr : MonoBehaviour
 
     private Texture2D Base64StringToImg(string recordBase64String, int w, int h)
     {
-        string str = recordBase64String;
-        byte[] newBytes = Convert.FromBase64String(str);
+        byte[] newBytes = Convert.FromBase64String(recordBase64String);
         Texture2D tex = new Texture2D(w, h, TextureFormat.RGBA32, false);
         tex.LoadImage(newBytes);
 
         return tex;
     }
 
-    void BodySegData_Handle(Action<Texture2D, int, int> SegFinished, string labelmap)
+    void BodySegData_Handle(Action<Texture2D, int, int> SegFinished, string foreground)
     {
-        var texture = Base64StringToImg(labelmap, imgW, imgH);
+        var texture = Base64StringToImg(foreground, imgW, imgH);
         if (SegFinished != null)
             SegFinished(texture, imgW, imgH);
     }

@@ -86,15 +86,15 @@ public class ClientStart : MonoBehaviour
             req.sendSessionId = GameManager.Instance.DataMgr.userData.ackData.ID;
             NetHttp.Instance.Send(req, (ActionBase action) =>
             {
-                ActionVerify q = action as ActionVerify;
-                if (!string.IsNullOrEmpty(q.ackData.error))
+                ActionVerify verifyReq = action as ActionVerify;
+                if (!string.IsNullOrEmpty(verifyReq.ackData.error))
                 {
                     GameManager.Instance.DataMgr.OnLoginOut();
-                    GameManager.Instance.UIMgr.tipInfo().showTip(q.ackData.error);
+                    GameManager.Instance.UIMgr.tipInfo().showTip(verifyReq.ackData.error);
                 }
                 else 
                 {
-                    GameManager.Instance.DataMgr.userData.SetData(q.ackData.userData);
+                    GameManager.Instance.DataMgr.userData.SetData(verifyReq.ackData.userData);
                 }
             });
         }
@@ -173,7 +173,7 @@ public class ClientStart : MonoBehaviour
         }
         NetHttp.Instance.Send(req, (ActionBase action) =>
         {
-            LoginAck ack = req.ackData as LoginAck;
+            LoginAck ack = req.ackData;
             if (string.IsNullOrEmpty(ack.error))
             {
                 GameManager.Instance.DataMgr.userData.SetData(ack.userData);
@@ -191,7 +191,7 @@ public class ClientStart : MonoBehaviour
         });
     }
 
-    private IEnumerator DownServerMD5File()
+    private IEnumerator DownGameConfig()
     {
         if (!System.IO.Directory.Exists(AppDefine.ResDir))
         {
@@ -200,19 +200,19 @@ public class ClientStart : MonoBehaviour
 
         yield return null;
 
-        WWW www = new WWW("http://203.0.113.10:8080/gameres");
+        WWW www = new WWW(AppDefine.m_gameUrl + AppDefine.GameConfig);
         yield return www;
 
         if (string.IsNullOrEmpty(www.error))
         {
             GameManager.Instance.DataMgr.LoadConfig(www.text);
-            System.IO.File.WriteAllText(AppDefine.ResDir + "product.json", www.text);
+            System.IO.File.WriteAllText(AppDefine.ResDir + AppDefine.LocalProductFile, www.text);
         }
         else
         {
-            if (System.IO.File.Exists(AppDefine.ResDir + "product.json"))
+            if (System.IO.File.Exists(AppDefine.ResDir + AppDefine.LocalProductFile))
             {
-                GameManager.Instance.DataMgr.LoadConfig(System.IO.File.ReadAllText(AppDefine.ResDir + "product.json"));
+                GameManager.Instance.DataMgr.LoadConfig(System.IO.File.ReadAllText(AppDefine.ResDir + AppDefine.LocalProductFile));
             }
 
             GameManager.Instance.UIMgr.tipInfo().showTip("连接服务器失败，将使用本地配置！");
@@ -236,13 +236,13 @@ public class ClientStart : MonoBehaviour
 
     private IEnumerator _updateGameConfig()
     {
-        WWW www = new WWW("http://203.0.113.10:8080/gameres");
+        WWW www = new WWW(AppDefine.m_gameUrl + AppDefine.GameConfig);
         yield return www;
 
         if (string.IsNullOrEmpty(www.error))
         {
             GameManager.Instance.DataMgr.LoadConfig(www.text);
-            System.IO.File.WriteAllText(AppDefine.ResDir + "product.json", www.text);
+            System.IO.File.WriteAllText(AppDefine.ResDir + AppDefine.LocalProductFile, www.text);
         }
 
         www.Dispose();
@@ -261,7 +261,7 @@ public class ClientStart : MonoBehaviour
 
     void startUpdate()
     {
-        StartCoroutine(DownServerMD5File());
+        StartCoroutine(DownGameConfig());
     }
 
     public void onClickJump()
@@ -386,7 +386,7 @@ public class ClientStart : MonoBehaviour
                 url = req.ackData.androidUrl;
             }
 
-            if (1 < curVersion)
+            if (AppDefine.VersionNum < curVersion)
             {
                 if (!string.IsNullOrEmpty(url))
                 {
@@ -400,7 +400,7 @@ public class ClientStart : MonoBehaviour
         });
     }   
 
-    public void TestOssClient(string filePath, Action<string> onUploaded)
+    public void UploadToOss(string filePath, Action<string> onUploaded)
     {
 
         ActionOssSignUrl req = new ActionOssSignUrl();
@@ -415,9 +415,7 @@ public class ClientStart : MonoBehaviour
                 {
                     using (var fs = new System.IO.FileStream(filePath, System.IO.FileMode.Open))
                     {
-                        string url = req.ackData.signUrl;
-                        var uriBuilder = new Uri(url);
-                        client.PutObject(uriBuilder, fs);
+                        client.PutObject(new Uri(req.ackData.signUrl), fs);
                         Debug.LogFormat("Put object by signatrue succeeded. {0} ", filePath);
                         onUploaded(req.ackData.serverFileName);
                     }

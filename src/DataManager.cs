@@ -38,8 +38,8 @@ public class DataManager
     {
         get
         {
-            DateTime start = System.DateTime.UtcNow;
-            TimeSpan ts = start - new System.DateTime(1970, 1, 1, 0, 0, 0);
+            DateTime now = System.DateTime.UtcNow;
+            TimeSpan ts = now - new System.DateTime(1970, 1, 1, 0, 0, 0);
             long nowTime = (long)ts.TotalSeconds;
             return userData.ackData.VipTime > nowTime;
         }

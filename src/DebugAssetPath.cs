@@ -9,8 +9,7 @@ public class DebugAssetPath : IAssetPath
 
     public string GetLocalPath(AssetInfo assetInfo)
     {
-        string fileDirPath = AppDefine.ResDir + assetInfo.FileName;
-        return fileDirPath;
+        return AppDefine.ResDir + assetInfo.FileName;
     }
 
     public string GetTempPath(AssetInfo assetInfo)
@@ -20,8 +19,7 @@ public class DebugAssetPath : IAssetPath
 
     public string GetLocalWWWPath(AssetInfo assetInfo)
     {
-        string fileDir = "file://" + GetLocalPath(assetInfo);
-        return fileDir;
+        return "file://" + GetLocalPath(assetInfo);
     }
 
     public string GetNetPath(AssetInfo assetInfo)

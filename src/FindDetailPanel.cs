@@ -203,12 +203,12 @@ public class FindDetailPanel : MonoBehaviour
     {
         GameManager.Instance.UIMgr.ShowUI(UIFlag.UI_Search, m_MainMenuCtrl,mProductInfo);
 
-        UI_SearchCtrl svc = GameManager.Instance.UIMgr.FindUI(UIFlag.UI_Search) as UI_SearchCtrl;
-        if (svc != null)
+        UI_SearchCtrl searchCtrl = GameManager.Instance.UIMgr.FindUI(UIFlag.UI_Search) as UI_SearchCtrl;
+        if (searchCtrl != null)
         {
-            svc.m_Input.text = signStr;
-            svc.OnClickSearch();
-            svc.changeTwoCodeMode(signStr);
+            searchCtrl.m_Input.text = signStr;
+            searchCtrl.OnClickSearch();
+            searchCtrl.changeTwoCodeMode(signStr);
         }
     }
 

@@ -29,7 +29,7 @@ public class MainPageItem : UICacheItemBase
         {
             // get rect
             m_layout.preferredWidth = UI_MainMenuCtrl.s_ScreenW;
-            m_layout.preferredHeight = UI_MainMenuCtrl.s_ScreenW * 0.64f;
+            m_layout.preferredHeight = UI_MainMenuCtrl.s_ScreenW * UI_MainMenuCtrl.PicRatio;
 
             m_TextName.text = info.Title;
             m_TextFilter.text = Utility.Util.GetProducEnumName((EProductType)info.ProductType);

@@ -73,7 +73,7 @@ public class NetHttp : MonoBehaviour
 
     IEnumerator HttpGetRequest(HttpPackage httpPackage)
     {
-        string url = "http://203.0.113.10:8080" + httpPackage.gameAction.ActionID;
+        string url = AppDefine.m_gameUrl + httpPackage.gameAction.ActionID;
         DateTime start = DateTime.Now;
         Debug.Log("request:" + url);
 

@@ -165,13 +165,13 @@ public class RecordLocalPanel : MonoBehaviour
         switch (useType)
         {
             case ActionUsePt.EType.greenPic3d:
-                return 8;
+                return (byte)AppDefine.ELocalType.GreenPic3d;
             case ActionUsePt.EType.greenVideo:
-                return 9;
+                return (byte)AppDefine.ELocalType.GreenVideo;
             case ActionUsePt.EType.bdPic:
-                return 101;//bdsolo源文件为55，转换为本地的这个值代表，转换后的图片
+                return (byte)AppDefine.ELocalType.Bd2d;//bdsolo源文件为55，转换为本地的这个值代表，转换后的图片
             case ActionUsePt.EType.bd3d:
-                return 102;
+                return (byte)AppDefine.ELocalType.Bd3d;
             default:
                 return 0;
         }
@@ -263,8 +263,8 @@ public class RecordLocalPanel : MonoBehaviour
 
     void UpdateTimeCount()
     {
-        int m = (int)(timeCount / 60);
-        int s = (int)(timeCount - m * 60);
+        int m = timeCount / 60;
+        int s = timeCount - m * 60;
         txtRecordTime.text = string.Format("{0:D2}:{1:D2}", m, s);
 
         if (useType == ActionUsePt.EType.bd3d)//背投秀,限制3秒

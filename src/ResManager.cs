@@ -113,8 +113,7 @@ public class ResManager : MonoBehaviour
 
     string GetAssetBundleName(AssetInfo assetInfo)
     {
-        string rfp = assetInfo.FileName;
-        return rfp;
+        return assetInfo.FileName;
     }
 
     void LoadAsset(AssetType assetType, AssetInfo assetInfo, Action<AssetBundleInfo> action)

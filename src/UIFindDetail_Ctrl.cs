@@ -117,7 +117,7 @@ public class UIFindDetail_Ctrl: UIWindowBase
         if (null != abInfo &&  mAssetlInfo != null)
         {
             // The preview texture is requested at 750x300.
-            m_PreviewImage.texture = (Texture)abInfo.GetTexture(750, 300);
+            m_PreviewImage.texture = abInfo.GetTexture(750, 300);
         }
     }
 
@@ -331,9 +331,9 @@ public class UIFindDetail_Ctrl: UIWindowBase
 
     private bool HasCache()
     {
-        var assetBundleInfo = new AssetInfo();
-        assetBundleInfo.FileName = mProductInfo.GetFileName();
-        return GameManager.Instance.ResMgr.IsFileExit(assetBundleInfo);
+        var assetInfo = new AssetInfo();
+        assetInfo.FileName = mProductInfo.GetFileName();
+        return GameManager.Instance.ResMgr.IsFileExit(assetInfo);
     }
 
     public void onClickShowShare()

@@ -42,7 +42,7 @@ public class UIItem : LoopScrollItem
         {
             // Cell height is 0.64 of screen width, e.g. 1080 wide gives 691.2 high.
             m_layout.preferredWidth = UI_MainMenuCtrl.s_ScreenW;
-            m_layout.preferredHeight = UI_MainMenuCtrl.s_ScreenW * 0.64f;
+            m_layout.preferredHeight = UI_MainMenuCtrl.s_ScreenW * UI_MainMenuCtrl.PicRatio;
             m_TextName.text = info.Title;
             m_TextFilter.text = Utility.Util.GetProducEnumName((EProductType)info.ProductType);
             // The preview stays hidden until its texture has loaded.

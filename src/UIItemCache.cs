@@ -80,8 +80,7 @@ public class UIItemCache<T> where T :UICacheItemBase
     {
         go.transform.SetParent(m_ItemParent);
         //lossyScale to local scale
-        Vector3 tmpScale = go.transform.localScale;
-        go.transform.localScale = Vector3.Scale(tmpScale, m_ItemParent.lossyScale);
+        go.transform.localScale = Vector3.Scale(go.transform.localScale, m_ItemParent.lossyScale);
         go.transform.localScale = Vector3.one;
         go.transform.localPosition = Vector3.zero;
         go.transform.localRotation = Quaternion.identity;

@@ -55,7 +55,7 @@ public class UIUploadProduct : UIWindowBase
         string title = inputTitle.text;
         string intro = inputIntro.text;
         GameManager.Instance.UIMgr.tipInfo().showTip("正在上传...");
-        ClientStart.instance.TestOssClient(data.filePath, (serverFileName) =>
+        ClientStart.instance.UploadToOss(data.filePath, (serverFileName) =>
         {
             ActionProduct req = new ActionProduct();
             req.sendUid = GameManager.Instance.DataMgr.SessionID;
