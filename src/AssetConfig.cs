@@ -33,8 +33,8 @@ public class AssetCheckInfo
     {
         // Offsets are recorded so AssetConfig can seek back here to overwrite this entry.
         BeginPos = fs.Position();
-        fs.WriteString2(m_strAssetName);
-        fs.WriteString2(m_strMD5);
+        fs.WriteString(m_strAssetName);
+        fs.WriteString(m_strMD5);
         LastPosition = fs.Position();
     }
 

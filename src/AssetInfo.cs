@@ -47,8 +47,8 @@ public class AssetInfo
     {
         if (fs != null)
         {
-            fs.WriteString2(FileName);
-            fs.WriteString2(MD5);
+            fs.WriteString(FileName);
+            fs.WriteString(MD5);
             fs.WriteBool(mIgnorePlatform);
         }
     }

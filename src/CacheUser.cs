@@ -34,7 +34,7 @@ public class CacheUser
 
     public void Save(XQFileStream fs)
     {
-        fs.WriteString2(this.SessionID);
+        fs.WriteString(this.SessionID);
         int productDataCount = mListProduct.Count;
         fs.WriteInt(productDataCount);
         for (int i = 0; i < productDataCount; ++i)

@@ -75,11 +75,6 @@ public class UIScan_Ctrl : UIWindowBase
 
     private GameConfigInfo.ProductInfo mProductInfo;
 
-    /// <summary>
-    /// trackFlag rule: 0 means no tracking chosen yet, 1 means photo image targets are in use, 2
-    /// means scene tracking is in use. The two modes exclude each other: CreateTarget returns at 2,
-    /// EnableSlam returns at 1, and UpdateSlamAndPicBtn hides the other mode's button.
-    /// </summary>
     private int mIsTakeTargetPhoto = 0;
 
 
@@ -132,7 +127,7 @@ public class UIScan_Ctrl : UIWindowBase
             // rather than from the product, so this only applies to local products. InitTarget
             // shows the button only in that case.
             UIUploadProduct.VipUploadData data = new UIUploadProduct.VipUploadData();
-            data.localData = (AppDefine.ELocalType)mProductInfo.FileType;
+            data.localType = (AppDefine.ELocalType)mProductInfo.FileType;
             data.filePath = AppDefine.LocalVideoUrl;
             GameManager.Instance.UIMgr.ShowUI(UIFlag.UI_UploadProduct, this, data);
         });
@@ -430,6 +425,11 @@ public class UIScan_Ctrl : UIWindowBase
 
     public bool isAutoPlayingPic = false;
 
+    /// <summary>
+    /// trackFlag rule: 0 means no tracking chosen yet, 1 means photo image targets are in use, 2
+    /// means scene tracking is in use. The two modes exclude each other: CreateTarget returns at 2,
+    /// EnableSlam returns at 1, and UpdateSlamAndPicBtn hides the other mode's button.
+    /// </summary>
     int trackFlag = 0;
 
 
@@ -513,7 +513,7 @@ public class UIScan_Ctrl : UIWindowBase
     /// </summary>
     public void OnClickSwitchPrefabRotation()
     {
-        if (mProductInfo.FileType == 0)
+        if (mProductInfo.FileType == (int)AppDefine.ELocalType.Model)
         {
             Vector3 rotation = mLoadTarget.mModelPlayer.transform.localEulerAngles;
             if (isPrefabRotationDir)
@@ -626,19 +626,19 @@ public class UIScan_Ctrl : UIWindowBase
             takePhotoIndex = 0;
         }
 
-        string sharePath = (takePhotoIndex + "takePhotoTargetName.jpg");
-        sharePath = UnityEngine.Application.persistentDataPath + "/" + sharePath;
+        string targetPath = (takePhotoIndex + "takePhotoTargetName.jpg");
+        targetPath = UnityEngine.Application.persistentDataPath + "/" + targetPath;
 
         // Quality 100 keeps as much detail as possible for feature tracking. The texture is
         // destroyed right after encoding to free its memory.
         byte[] data = photo.EncodeToJPG(100);
 
-        File.WriteAllBytes(sharePath, data);
+        File.WriteAllBytes(targetPath, data);
 
         DestroyImmediate(photo);
         photo = null;
 
-        CreateTarget(sharePath);
+        CreateTarget(targetPath);
 
         takePhotoIndex++;
     }
@@ -651,11 +651,11 @@ public class UIScan_Ctrl : UIWindowBase
     {
         for (int i = 0; i < 3; i++)
         {
-            string sharePath = (i + "takePhotoTargetName.jpg");
-            sharePath = UnityEngine.Application.persistentDataPath + "/" + sharePath;
-            if (File.Exists(sharePath))
+            string targetPath = (i + "takePhotoTargetName.jpg");
+            targetPath = UnityEngine.Application.persistentDataPath + "/" + targetPath;
+            if (File.Exists(targetPath))
             {
-                CreateTarget(sharePath);
+                CreateTarget(targetPath);
                 takePhotoIndex++;
             }
         }
@@ -680,11 +680,11 @@ public class UIScan_Ctrl : UIWindowBase
     {
         // This path is one level above persistent data, and each call overwrites the file from the
         // previous call.
-        string sharePath = UnityEngine.Application.persistentDataPath + "/../bd.jpg";
+        string targetPath = UnityEngine.Application.persistentDataPath + "/../bd.jpg";
         byte[] data = tex.EncodeToJPG();
-        File.WriteAllBytes(sharePath, data);
+        File.WriteAllBytes(targetPath, data);
 
-        CreateTarget(sharePath);
+        CreateTarget(targetPath);
 
     }
 
@@ -772,7 +772,7 @@ public class UIScan_Ctrl : UIWindowBase
     {
         if (mProductInfo != null)
         {
-            if (mProductInfo.FileType == 0 && mLoadTarget.mModelPlayer != null)
+            if (mProductInfo.FileType == (int)AppDefine.ELocalType.Model && mLoadTarget.mModelPlayer != null)
             {
                 AutoRotate.deleteAutoRotate(mLoadTarget.mModelPlayer.rotationObj);
             }
@@ -783,7 +783,7 @@ public class UIScan_Ctrl : UIWindowBase
     {
         if (mProductInfo != null)
         {
-            if (mProductInfo.FileType == 0 && mLoadTarget.mModelPlayer != null)
+            if (mProductInfo.FileType == (int)AppDefine.ELocalType.Model && mLoadTarget.mModelPlayer != null)
             {
                 AutoRotate.AddAutoRotate(mLoadTarget.mModelPlayer.rotationObj);
             }
@@ -826,7 +826,7 @@ public class UIScan_Ctrl : UIWindowBase
         mFullscreenBackBtn.SetActive(false);
         // Any case that is not a video goes to the model player. With no player (a failed download
         // or a missing prefab) nothing is shown.
-        if (mProductInfo.FileType != 0 && mLoadTarget != null && mLoadTarget.mVideoPlayer != null)
+        if (mProductInfo.FileType != (int)AppDefine.ELocalType.Model && mLoadTarget != null && mLoadTarget.mVideoPlayer != null)
         {
             mLoadTarget.mVideoPlayer.show();
         }
@@ -1078,7 +1078,7 @@ public class UIScan_Ctrl : UIWindowBase
             VoiceControl.instance.PlayVoice(VoiceType.download);
 
             Debug.Log("OnLoadEnd1");
-            if (mProductInfo.FileType != 0)
+            if (mProductInfo.FileType != (int)AppDefine.ELocalType.Model)
             {
                 if (mProductInfo.FileType == (int)AppDefine.ELocalType.Bd2d)
                 {
@@ -1125,7 +1125,7 @@ public class UIScan_Ctrl : UIWindowBase
                     {
                         GameObject tlObj = GameObject.Instantiate(Resources.Load("GyroCam")) as GameObject;
                         GyroController.inst = tlObj.GetComponentInChildren<GyroController>();
-                        GameObject video = GameObject.Instantiate(prefab) as GameObject;
+                        GameObject video = GameObject.Instantiate(prefab);
                         AssetPath assetPath = new AssetPath();
                         AssetInfo assetInfo = new AssetInfo();
                         GyroController.inst.target = video.transform;

@@ -20,13 +20,13 @@ public class UITipInfo : UIWindowBase
 
     public void showTip(string content, Color c, float showTime = 1.5f)
     {
-        Text img = getTipObj();
-        img.color = c;
-        img.transform.GetComponent<Text>().text = content;
-        img.DOFade(0f, showTime);
-        img.transform.DOLocalMoveY(300f, showTime).OnComplete(() =>
+        Text tipText = getTipObj();
+        tipText.color = c;
+        tipText.transform.GetComponent<Text>().text = content;
+        tipText.DOFade(0f, showTime);
+        tipText.transform.DOLocalMoveY(300f, showTime).OnComplete(() =>
         {
-            cached(img);
+            cached(tipText);
         });
     }
 

@@ -20,12 +20,12 @@ public class UITipLoading : UIWindowBase
     {
         base.OnShowWnd();
 
-        bool flag = false;
+        bool showFull = false;
         if (Data != null)
         {
-            flag = (bool)Data;
+            showFull = (bool)Data;
         }
-        fullObj.SetActive(flag);
+        fullObj.SetActive(showFull);
 
         textLoading.color = Color.white;
     }

@@ -9,7 +9,7 @@ public class UIUploadProduct : UIWindowBase
 {
     public class VipUploadData
     {
-        public AppDefine.ELocalType localData;
+        public AppDefine.ELocalType localType;
         public string filePath;
     }
 
@@ -62,7 +62,7 @@ public class UIUploadProduct : UIWindowBase
             req.sendUser = GameManager.Instance.DataMgr.UserName;
             req.sendTitle = title;
             req.sendIntro = intro;
-            req.sendFileType = data.localData;
+            req.sendFileType = data.localType;
             req.sendFileName = serverFileName;
             req.sendPreviewTex = string.Empty;
             NetHttp.Instance.Send(req, (action) =>

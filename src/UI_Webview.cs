@@ -24,7 +24,7 @@ public class UI_Webview : UIWindowBase
         base.OnShowWnd();
         string url = (string)Data;
         UniWebView.SetAllowAutoPlay(true);
-        GameObject ob = (GameObject)GameObject.Instantiate(prefab);
+        GameObject ob = GameObject.Instantiate(prefab);
         ob.transform.parent = transform;
         uniWebView = ob.GetComponent<UniWebView>();
         uniWebView.ReferenceRectTransform = rect;

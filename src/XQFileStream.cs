@@ -3,7 +3,7 @@ using System.Text;
 
 /// <summary>
 /// 二进制读写流 over a file or a byte array. Little-endian numbers, a bool as one byte, a string as
-/// a ushort byte count followed by its UTF-8 bytes (WriteString2 writes what ReadString reads).
+/// a ushort byte count followed by its UTF-8 bytes (WriteString writes what ReadString reads).
 /// </summary>
 public class XQFileStream
 {
@@ -124,7 +124,7 @@ public class XQFileStream
     /// <summary>
     /// A null string is written as an empty one.
     /// </summary>
-    public void WriteString2(string value)
+    public void WriteString(string value)
     {
         byte[] bytes = Encoding.UTF8.GetBytes(value ?? string.Empty);
         mWriter.Write((ushort)bytes.Length);

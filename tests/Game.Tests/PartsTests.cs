@@ -69,7 +69,7 @@ public class PartsTests : AppTest
         Boot();
         string path = AppDefine.ResDir + AppDefine.ProductByteFie;
         var fs = new XQFileStream(path, false);
-        void S(params string[] texts) { foreach (string t in texts) fs.WriteString2(t); }
+        void S(params string[] texts) { foreach (string t in texts) fs.WriteString(t); }
         fs.WriteUShort(2);
         foreach (uint id in new uint[] { 3, 7 })
         {
