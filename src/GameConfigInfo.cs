@@ -60,7 +60,7 @@ public class GameConfigInfo
 				/// </summary>
 				public string GetFileName ()
 				{
-						if (FileType == 0) {
+						if (FileType == (int)AppDefine.ELocalType.Model) {
 								if (Application.platform == RuntimePlatform.Android) {
 										return FileName;
 								} else {
@@ -106,8 +106,7 @@ public class GameConfigInfo
 		/// </summary>
 		public string GetUrl (EUrlType urlType)
 		{
-				int num1 = (int)urlType;
-				string key = num1.ToString ();
+				string key = ((int)urlType).ToString ();
 				if (this.UrlInfo.ContainsKey (key)) {
 						return this.UrlInfo [key];
 				}
@@ -141,13 +140,13 @@ public class GameConfigInfo
 						}
 				}
 
-				int ran1 = 0;
+				int swapIndex = 0;
 				int tmp = 0;
 				for (int i = 0; i < randIndexAry.Count; ++i) {
-						ran1 = UnityEngine.Random.Range (0, randIndexAry.Count);
+						swapIndex = UnityEngine.Random.Range (0, randIndexAry.Count);
 						tmp = randIndexAry [i];
-						randIndexAry [i] = randIndexAry [ran1];
-						randIndexAry [ran1] = tmp;
+						randIndexAry [i] = randIndexAry [swapIndex];
+						randIndexAry [swapIndex] = tmp;
 				}
 		}
 

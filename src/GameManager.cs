@@ -77,7 +77,7 @@ public class GameManager
             if(mClientConfig == null)
             {
                 mClientConfig = new AssetConfig();
-                string localPath = AppDefine.ResDir + "md5.txt";
+                string localPath = AppDefine.ResDir + AppDefine.MD5File;
                 mClientConfig.Init(localPath);
             }
             return mClientConfig;
@@ -92,7 +92,7 @@ public class GameManager
             if (mCacheConfig == null)
             {
                 mCacheConfig = new CacheConfig();
-                mCacheConfig.Init(AppDefine.ResDir + "cache.txt");
+                mCacheConfig.Init(AppDefine.ResDir + AppDefine.CacheFile);
             }
             return mCacheConfig;
         }

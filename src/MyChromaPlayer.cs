@@ -43,7 +43,7 @@ public class MyChromaPlayer : MyPicPlayer
 
         // The sign of each player axis mirrors the image; when tracked, the sign depends on
         // whether IsSlarm() is true.
-        UnityEngine.Vector3 video_localEulerAngles_scale3 = mPlayerTrans.localScale;
+        UnityEngine.Vector3 playerScale = mPlayerTrans.localScale;
 
         if (istrack)
         {
@@ -55,22 +55,22 @@ public class MyChromaPlayer : MyPicPlayer
             
             if (UIScan_Ctrl.instance.IsSlarm()==false)
             {
-                video_localEulerAngles_scale3.x = 1;
-                video_localEulerAngles_scale3.y = -1;
+                playerScale.x = 1;
+                playerScale.y = -1;
             }
             else
             {
-                video_localEulerAngles_scale3.x = -1;
+                playerScale.x = -1;
             }
         }
         else
         {
             camYOffset = 0f;
-            video_localEulerAngles_scale3.x = -1;
-            video_localEulerAngles_scale3.y = 1;
+            playerScale.x = -1;
+            playerScale.y = 1;
         }
         
-        mPlayerTrans.localScale = video_localEulerAngles_scale3;
+        mPlayerTrans.localScale = playerScale;
     }
 
     public override void unload()

@@ -62,17 +62,17 @@ public class MyChromaVideoPlayer : MyVideoPlayer
     public override void OnTrack(bool istrack)
     {
         base.OnTrack(istrack);
-        UnityEngine.Vector3 video_localEulerAngles_scale3 = mPlayerTrans.localScale;
+        UnityEngine.Vector3 playerScale = mPlayerTrans.localScale;
         // Player y is 1 while tracked and -1 otherwise, which flips the picture vertically.
         if (istrack == true)
         {
-            video_localEulerAngles_scale3.y = 1;
+            playerScale.y = 1;
         }
         else
         {
-            video_localEulerAngles_scale3.y = -1;
+            playerScale.y = -1;
         }
-        mPlayerTrans.localScale = video_localEulerAngles_scale3;
+        mPlayerTrans.localScale = playerScale;
     }
 
     public override void unload()

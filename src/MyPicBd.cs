@@ -81,7 +81,7 @@ public class MyPicBd : MyPicPlayer
     {
     }
 
-    public void On_ExtractFrame_FinishedBd(List<Texture2D> frameTexs, int tempW, int tempY)
+    public void On_ExtractFrame_FinishedBd(List<Texture2D> frameTexs, int width, int height)
     {
         // In the Windows editor, extracted frames are also written to disk as JPG files.
         if (Application.platform == RuntimePlatform.WindowsEditor)
@@ -101,7 +101,7 @@ public class MyPicBd : MyPicPlayer
             UIScan_Ctrl.instance.ShowVideoTimeTip();
             return;
         }
-        StartCoroutine(BodySeg(frameTexs, tempW, tempY));
+        StartCoroutine(BodySeg(frameTexs, width, height));
 
 
     }
@@ -111,7 +111,7 @@ public class MyPicBd : MyPicPlayer
     /// One frame is sent per second. Segmentation adds 50–100% to the progress bar, and when every
     /// frame has returned the segmented list becomes the flipbook.
     /// </summary>
-    IEnumerator BodySeg(List<Texture2D> texList, int tempW, int tempY)
+    IEnumerator BodySeg(List<Texture2D> texList, int width, int height)
     {
         Debug.Log("BodySeg1");
         int bodySeqCount = 0;
@@ -121,7 +121,7 @@ public class MyPicBd : MyPicPlayer
         for (int i = 0; i < totalTexCount; i++)
         {
             int index = i;
-            System.Action<Texture2D, int, int> act1 = (Texture2D tex, int w, int h) =>
+            System.Action<Texture2D, int, int> onSegmented = (Texture2D tex, int w, int h) =>
              {
                  Debug.LogFormat("bodyseq:{0};{1}", w, h);
                  // After a failed frame the others are dropped and BeginBd is never reached.
@@ -143,8 +143,8 @@ public class MyPicBd : MyPicPlayer
 
                  float perBodySeq = (float)bodySeqCount / (float)totalTexCount;
 
-                 int progressBarVv = (int)(50 + (50 * perBodySeq));
-                 GameManager.Instance.UIMgr.tipLoading().setProcessText("AI识别中:" + progressBarVv + "%");
+                 int progressBarV = (int)(50 + (50 * perBodySeq));
+                 GameManager.Instance.UIMgr.tipLoading().setProcessText("AI识别中:" + progressBarV + "%");
 
                  // Results may arrive in any order; bdList keeps them in the order they were sent.
                  bdList[index] = tex;
@@ -161,7 +161,7 @@ public class MyPicBd : MyPicPlayer
              };
 
             if (!failed)
-                BDToolMgr.instance.BodySeg(texList[i], act1, tempW, tempY);
+                BDToolMgr.instance.BodySeg(texList[i], onSegmented, width, height);
 
             // The source frame is destroyed right after it is sent to segmentation.
             Destroy(texList[i]);
@@ -171,18 +171,18 @@ public class MyPicBd : MyPicPlayer
 
     public override void CorrectDir(bool istrack)
     {
-        Vector3 offset3 = mPlayerTrans.localScale;
+        Vector3 playerScale = mPlayerTrans.localScale;
         if (istrack == true)
         {
             camYOffset = EasyAR.EasyARBehaviour.instance.renderCam.transform.rotation.eulerAngles.y;
-            offset3.x = -1;
+            playerScale.x = -1;
         }
         else
         {
             camYOffset = 0f;
-            offset3.x = -1;
+            playerScale.x = -1;
         }
-        mPlayerTrans.localScale = offset3;
+        mPlayerTrans.localScale = playerScale;
     }
 
     public override void SwitchCamera(EasyAR.CameraDeviceBaseBehaviour.DeviceType device)

@@ -49,18 +49,18 @@ public class MyPicBd2d : MyPicPlayer
 
     public override void CorrectDir(bool istrack)
     {
-        Vector3 offset3 = mPlayerTrans.localScale;
+        Vector3 playerScale = mPlayerTrans.localScale;
         if (istrack == true)
         {
             camYOffset = EasyAR.EasyARBehaviour.instance.renderCam.transform.rotation.eulerAngles.y;
-            offset3.x = -1;
+            playerScale.x = -1;
         }
         else
         {
             camYOffset = 0f;
-            offset3.x = -1;
+            playerScale.x = -1;
         }
-        mPlayerTrans.localScale = offset3;
+        mPlayerTrans.localScale = playerScale;
     }
 
     public override void SwitchCamera(EasyAR.CameraDeviceBaseBehaviour.DeviceType device)

@@ -80,7 +80,7 @@ public class MyPicPlayer : MyVideoPlayer {
     public override void play(GameConfigInfo.ProductInfo videoInfo)
     {
         // FileType 5 marks top/bottom frames; any other type halves the width in UpdateLeftRight.
-        if (videoInfo.FileType == 5)
+        if (videoInfo.FileType == (int)AppDefine.ELocalType.PicUpDown)
         {
             isLeftRight = false;
         }
@@ -174,22 +174,22 @@ public class MyPicPlayer : MyVideoPlayer {
     public virtual void CorrectDir(bool istrack)
     {
         //纠正图片翻转
-        Vector3 its = mPlayerTrans.localScale;
+        Vector3 playerScale = mPlayerTrans.localScale;
         if (istrack)
         {
             // Tracking stores the current yaw; in Slarm mode x keeps its scale from the last call.
             camYOffset = EasyARBehaviour.instance.renderCam.transform.rotation.eulerAngles.y;
             if (!UIScan_Ctrl.instance.IsSlarm())
             {
-                its.x = 1;
+                playerScale.x = 1;
             }
         }
         else
         {
             camYOffset = 0;
-            its.x = -1;
+            playerScale.x = -1;
         }
-        mPlayerTrans.localScale = its;
+        mPlayerTrans.localScale = playerScale;
     }
 
 	public override void Update () {
@@ -209,9 +209,9 @@ public class MyPicPlayer : MyVideoPlayer {
                         // only, keeping its original x and z tilt.
                         transform.localEulerAngles = Vector3.zero;
                         transform.localPosition = Vector3.zero;
-                        Vector3 uv = transform.rotation.eulerAngles;
+                        Vector3 startEuler = transform.rotation.eulerAngles;
                         transform.LookAt(EasyARBehaviour.instance.renderCam.transform);
-                        transform.rotation = Quaternion.Euler(new Vector3(uv.x, transform.rotation.eulerAngles.y, uv.z));
+                        transform.rotation = Quaternion.Euler(new Vector3(startEuler.x, transform.rotation.eulerAngles.y, startEuler.z));
 
                         autoPlayIndex++;
                     }
@@ -237,19 +237,19 @@ public class MyPicPlayer : MyVideoPlayer {
             {
                 Debug.Log(EasyARBehaviour.instance.renderCam.transform.rotation.eulerAngles.y + ";" + camYOffset);
 
-                float finletV = EasyARBehaviour.instance.renderCam.transform.rotation.eulerAngles.y;
+                float camYaw = EasyARBehaviour.instance.renderCam.transform.rotation.eulerAngles.y;
 
                 // Slarm mode mirrors the yaw and shifts it by half a turn; a yaw of 30 becomes
                 // 150.
                 if (UIScan_Ctrl.instance.IsSlarm())
                 {
-                    finletV = -1 * finletV;
-                    finletV += 180;
+                    camYaw = -1 * camYaw;
+                    camYaw += 180;
                 }
                
                 // With 144 frames perAngel is 2.5, so a yaw of 100 degrees gives index 40 and
                 // shows frame 41.
-                SetFrame((int)(finletV/ perAngel));
+                SetFrame((int)(camYaw/ perAngel));
             }
         }
 	}
@@ -283,15 +283,15 @@ public class MyPicPlayer : MyVideoPlayer {
         GameManager.Instance.UIMgr.tipLoading().setProcessText("解析中", per);
     }
 
-    public void On_ExtractFrame_Finished(List<Texture2D> frameTexs, int tempW, int tempY)
+    public void On_ExtractFrame_Finished(List<Texture2D> frameTexs, int width, int height)
     {
         // Saves the extracted size so the next load can build textures of this size from the
         // cached JPGs.
-        PlayerPrefs.SetString("fileId_" + fileId, tempW + "," + tempY);
+        PlayerPrefs.SetString("fileId_" + fileId, width + "," + height);
         GameManager.Instance.UIMgr.HideUI(UIFlag.UI_Loading);
         this.frameTexs = frameTexs;
-        w = tempW;
-        h = tempY;
+        w = width;
+        h = height;
         BeginTex();
     }
 

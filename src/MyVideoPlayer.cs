@@ -110,23 +110,21 @@ public class MyVideoPlayer : MonoBehaviour {
         // The handler of an earlier call is removed, so each ready event runs one handler.
         vp.VideoReadyEvent -= mVideoReady;
         mVideoReady = (object sender, System.EventArgs e) => {
-			// Width and height are swapped here and swapped back by the order of arguments to
-			// setScale, so the net result is setScale(width, height).
-			int videoH = mVideoInfo.Width;
-			int videoW = mVideoInfo.Height;
+			int videoW = mVideoInfo.Width;
+			int videoH = mVideoInfo.Height;
             if(vp.Width()>0)
             {
-                videoH = vp.Width();
+                videoW = vp.Width();
             }
             if (vp.Height() > 0)
             {
-                videoW = vp.Height();
+                videoH = vp.Height();
             }
             vp.Play();
             videoRender.enabled = true;
 
-            Debug.Log("player:" + videoW + ";" + videoW);
-            setScale(videoH, videoW);
+            Debug.Log("player:" + videoH + ";" + videoH);
+            setScale(videoW, videoH);
             return;
         };
         vp.VideoReadyEvent += mVideoReady;
@@ -136,11 +134,11 @@ public class MyVideoPlayer : MonoBehaviour {
 
     public void setScale(int videoW, int videoH)
     {
-        if (vp.Type == VideoPlayerBaseBehaviour.VideoType.LeftRight) //左右立体视频
+        if (vp.Type == VideoPlayerBaseBehaviour.VideoType.TransparentSideBySide) //左右立体视频
         {
             videoW /= 2;
         }
-        else if (vp.Type == VideoPlayerBaseBehaviour.VideoType.TopBottom) { //上下立体视频
+        else if (vp.Type == VideoPlayerBaseBehaviour.VideoType.TransparentTopAndBottom) { //上下立体视频
             videoH /= 2;
         }
         // Height over width: 1920x1080 side-by-side becomes 960x1080, giving 1.125.

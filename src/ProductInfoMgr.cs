@@ -71,8 +71,7 @@ public class ProductInfoMgr : StaticInfoMgr, IDataMgr
             mListProductInfo.Clear();
 
             var fs = new XQFileStream();
-            bool result = fs.Open(bytes);
-            if (result)
+            if (fs.Open(bytes))
             {
                 // Tables follow each other in the stream: products, prefabs, videos, URLs.
                 // Products are then sorted by ID, highest first.

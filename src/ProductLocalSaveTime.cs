@@ -20,8 +20,7 @@ public class ProductLocalSaveTime
 
     public static int GetTime(EType etye,uint productId)
     {
-        int time = PlayerPrefs.GetInt(etye.ToString() + productId, 0);
-        return time;
+        return PlayerPrefs.GetInt(etye.ToString() + productId, 0);
     }
 
     public static void CancelSave(EType etype, uint productId)

@@ -35,8 +35,8 @@ public class RecHelp : MonoBehaviour
     void UpdateTimeCount()
     {
         // Seconds as mm:ss. For example, 75 gives 01:15.
-        int m = (int)(timeCount / 60);
-        int s = (int)(timeCount - m * 60);
+        int m = timeCount / 60;
+        int s = timeCount - m * 60;
         textTimeCount.text = string.Format("{0:D2}:{1:D2}", m, s);
 
         if (!AppDefine.IsVip())

@@ -255,7 +255,7 @@ namespace EasyAR
     // Open reports VideoReadyEvent a frame later for an existing file or a URL; Width/Height are 0 (no decoding).
     public class VideoPlayerBaseBehaviour : MonoBehaviour
     {
-        public enum VideoType { Normal, LeftRight, TopBottom }
+        public enum VideoType { Normal, TransparentSideBySide, TransparentTopAndBottom }
         public string Path;
         public VideoType Type = VideoType.Normal;
         public float Volume = 1;

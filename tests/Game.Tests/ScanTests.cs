@@ -51,8 +51,8 @@ namespace Game.Tests
         public void PlayShowsThePlayerOfEachFileType()
         {
             Boot();
-            foreach (var (id, player, shape) in new (uint, string, string)[] { (10, "MyVideoPlayer", "Normal"), (3, "MyVideoPlayer", "LeftRight"),
-                (5, "MyPicPlayer", ""), (8, "MyPicPlayer", "TopBottom"), (6, "MyChromaPlayer", ""), (7, "MyChromaVideoPlayer", ""), (2, "MyModelPlayer", "") })
+            foreach (var (id, player, shape) in new (uint, string, string)[] { (10, "MyVideoPlayer", "Normal"), (3, "MyVideoPlayer", "TransparentSideBySide"),
+                (5, "MyPicPlayer", ""), (8, "MyPicPlayer", "TransparentTopAndBottom"), (6, "MyChromaPlayer", ""), (7, "MyChromaVideoPlayer", ""), (2, "MyModelPlayer", "") })
             {
                 UIScan_Ctrl scan = Play(id);
                 Until(() => Object.FindObjectsOfType<MonoBehaviour>().Any(m => m.GetType().Name == player), player + " for product " + id);
@@ -95,7 +95,7 @@ namespace Game.Tests
             ClientStart.instance.Login(Phone, "123456", null);
             Until(AppDefine.IsVip, "VIP known");
             Play(4);
-            Assert.Equal("TopBottom", Shown<MyVideoPlayer>().vp.Type.ToString());
+            Assert.Equal("TransparentTopAndBottom", Shown<MyVideoPlayer>().vp.Type.ToString());
             Until(() => Requests("/usept") == 1, "vipRes charged");
             Open<UIScan_Ctrl>(UIFlag.UI_Scan).OnClickReturn();
             Play(10);
